@@ -18,6 +18,7 @@ public class DataManager : SingletonMono<DataManager>
     public List<Role> roles = new List<Role>();
     public List<Gift> gifts = new List<Gift>();
     public List<Buff> buffs = new List<Buff>();
+    public List<Achievement> acheivements = new List<Achievement>();
 
     public List<InventoryQuantity> inventoryQuantities = new List<InventoryQuantity>();
     public int money = 100;

@@ -15,6 +15,7 @@ public class DialogWindow : Window
     List<Content> conver = new List<Content>();
     GComponent upgradePanel;
     GTextField nameText;
+    public GObject focusObj;
 
     public DialogWindow() { }
 

@@ -40,6 +40,8 @@ public class GameData
     public int hasFinishGame;
     public List<EnhanceQuantity> enhanceQuantities = new List<EnhanceQuantity>();
     public List<int> breakThrounghGiftIds = new List<int>();
+    public List<AchievementQuantity> achieveQt = new List<AchievementQuantity>();
+    public List<int> finishCreateIds = new List<int>();
     #endregion
     /// <summary>
     /// Returns a new instance and leaves this object's fields untouched.

@@ -1296,7 +1296,7 @@ public class GameManager : SingletonMono<GameManager>
         }
         winItems.Add(foundQuantity);
     }
-    public void addWinItem(int id,int num)
+    public void addWinItem(int id,int num = 1)
     {
         InventoryQuantity item = new InventoryQuantity();
         item.num = num;

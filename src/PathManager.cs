@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PathManager : MonoBehaviour
+{
+    public GameObject EndNode;
+}

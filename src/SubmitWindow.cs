@@ -1,0 +1,5 @@
+using FairyGUI;
+
+public class SubmitWindow : Window
+{
+}

@@ -1,0 +1,4 @@
+public class TopOnManager : SingletonMono<TopOnManager>
+{
+    public void showAdConfirm() { }
+}

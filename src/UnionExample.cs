@@ -1,0 +1,6 @@
+public class UnionExample : SingletonMono<UnionExample>
+{
+    public void InitSDK() { }
+
+    public void LoadRewardVideoAd() { }
+}
