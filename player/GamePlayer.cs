@@ -106,7 +106,7 @@ public class GamePlayer
             sb.AppendLine("== " + Name(c) + " ==");
             Dump(c is Window w ? w.contentPane : c, sb, "  ");
         }
-        Board.Print(sb);
+        GridScene.PrintBoard(sb);
         return sb.ToString();
     }
 

@@ -7,13 +7,16 @@ public static class Scenes
 {
     public static void Register()
     {
+        Engine.RegisterScene("main", MainScene.Build);
+        Engine.RegisterScene("menu", MainScene.Build);
+        Engine.RegisterScene("grid", GridScene.Build);
+        Engine.RegisterScene("create", CreateScene.Build);
     }
-}
 
-/// <summary>Prints the battle board for `show`.</summary>
-public static class Board
-{
-    public static void Print(System.Text.StringBuilder sb)
+    /// <summary>The server's address from GAME_SERVER_URL, for RequestUtility.baseUrl.</summary>
+    public static string ServerUrl()
     {
+        var url = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8080/";
+        return url.EndsWith("/") ? url : url + "/";
     }
 }

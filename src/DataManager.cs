@@ -39,6 +39,20 @@ public class DataManager : SingletonMono<DataManager>
     private void Start()
     {
         save = LoadJson.ReadJson<SaveData>("Save");
+        // The first run: FromJson gives null for the empty file that ReadJson creates, so a new
+        // save is made with one slot, a 0-count record for every gift, and the starting weapons.
+        if (save == null)
+        {
+            save = new SaveData();
+            save.unlockWeaponId.AddRange(new[] { 1, 4 });
+            this.gameData = new GameData { persons = playerInfos, inventoryQuantities = inventoryQuantities };
+            save.datas.Add(this.gameData);
+            foreach (var gift in LoadJson.LoadJsonFromFile<Inventory>("inventory").gifts)
+            {
+                addGiftQuantity(gift.id, 0);
+            }
+            initData();
+        }
         // Only the slot at save.currentIndex is used; the lists below share references with it, so
         // later edits reach the save without copying.
         GameData gameData = save.datas[save.currentIndex];
