@@ -63,9 +63,9 @@ public class GamePlayer
     {
         var names = path.Split('/');
         GObject obj = GRoot.inst._children.LastOrDefault(c => c.visible && Name(c) == names[0]);
+        if (obj is Window w) obj = w.contentPane;
         foreach (var name in names.Skip(1))
         {
-            if (obj is Window w) obj = w.contentPane;
             if (obj is GList list && int.TryParse(name, out int i)) obj = i >= 0 && i < list.numChildren ? list.GetChildAt(i) : null;
             else obj = (obj as GComponent)?.GetChild(name);
             if (obj == null) return null;

@@ -13,6 +13,22 @@ public static class Scenes
         Engine.RegisterScene("create", CreateScene.Build);
     }
 
+    /// <summary>SoundManager with its audio sources; the bgm loops.</summary>
+    public static SoundManager AddSoundManager()
+    {
+        var go = new GameObject("SoundManager");
+        var sound = go.AddComponent<SoundManager>();
+        sound.btnSound = go.AddComponent<AudioSource>();
+        sound.walkSound = go.AddComponent<AudioSource>();
+        sound.bgm = go.AddComponent<AudioSource>();
+        sound.bgm.loop = true;
+        sound.successSound = go.AddComponent<AudioSource>();
+        sound.failSound = go.AddComponent<AudioSource>();
+        sound.shootSound = go.AddComponent<AudioSource>();
+        sound.hitSound = go.AddComponent<AudioSource>();
+        return sound;
+    }
+
     /// <summary>The server's address from GAME_SERVER_URL, for RequestUtility.baseUrl.</summary>
     public static string ServerUrl()
     {

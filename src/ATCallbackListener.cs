@@ -39,10 +39,10 @@ internal class ATCallbackListener : ATRewardedVideoListener
             Debug.Log ("reward");
             
         }
-        // On close, the tip shows and the UI refreshes before the 10000 is added to money.
+        SingletonMono<DataManager>.GetInstance().money += 10000;
+        SingletonMono<DataManager>.GetInstance().saveGame();
         SingletonMono<MainUI>.GetInstance().showTip("获得1万金币",2);
         SingletonMono<MainUI>.GetInstance().refreshUI();
-        SingletonMono<DataManager>.GetInstance().money += 10000;
 
         Debug.Log ("Developer onRewardedVideoAdPlayClosed------isReward:" + isReward.ToString() );
 

@@ -232,6 +232,7 @@ public class DataManager : SingletonMono<DataManager>
     {
         playerInfos.Clear();
         PlayerInfo player = new PlayerInfo();
+        playerInfos.Add(player);
         player.id = 1;
         player.str = 2;
         player.luk = 2;
@@ -253,7 +254,6 @@ public class DataManager : SingletonMono<DataManager>
         PlayerInfo player2 = new PlayerInfo();
         player2.id = 2;
         player2.equipIds.Add(1);
-        playerInfos.Add(player);
 
         addInventoryQuantity(12, 15);
         addInventoryQuantity(1, 1);
@@ -420,6 +420,7 @@ public class DataManager : SingletonMono<DataManager>
         {
             buffs.Add(ii);
         }
+        acheivements = inventory.achievements;
 
     }
 

@@ -16,6 +16,7 @@ public class Inventory
     public List<Gift> gifts;
     public List<Buff> buffs;
     public List<EnemyInfo> enemies;
+    public List<Achievement> achievements;
     public static Conversation PaseJson(string jsonString)
     {
         return JsonUtility.FromJson<Conversation>(jsonString);

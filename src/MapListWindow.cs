@@ -198,9 +198,11 @@ public class MapListWindow : Window
             // Resetting numItems re-renders every row, so the remaining close buttons pick up the
             // shifted indices.
             ListUtility.removeByIndex(mapIds, index);
+            PlayerPrefs.SetString("mapIds", ListUtility.ToStr(mapIds));
             chooseMapList.numItems = mapIds.Count;
 
-            CreateGameManager.GetInstance().levelData.levels.Find(x => x.id == levelId).mapIds = mapIds;
+            TotalLevelDetailItem level = CreateGameManager.GetInstance().levelData.levels.Find(x => x.localId == PlayerPrefs.GetInt("localLevelId"));
+            if (level != null) level.mapIds = mapIds;
             CreateGameManager.GetInstance().levelData.saveToLocal();
         });
     }
@@ -294,7 +296,7 @@ public class MapListWindow : Window
             int localId = map.localId;
             PlayerPrefs.SetInt("localId", localId);
             
-            LevelDetailItem item1 = CreateGameManager.GetInstance().levelData.maps.Find(x => x.id == mapId);
+            LevelDetailItem item1 = CreateGameManager.GetInstance().levelData.maps.Find(x => x.localId == localId);
             if(map.id == 0) {
                 CreateGameManager.GetInstance().setTileItems(item1.tile_items);
                 CreateGameManager.GetInstance().submitMap();
@@ -386,8 +388,8 @@ public class MapListWindow : Window
             {
                 mapItems.Add(item);
             }
-            // Integer division happens before rounding: 7 maps gives 7 / 5 = 1, so totalPage is 2.
-            totalPage = Mathf.CeilToInt(mapItems.Count / 5) + 1;
+            // 7 maps give ceil(1.4) = 2 pages, 5 maps give 1.
+            totalPage = Mathf.CeilToInt(mapItems.Count / (float) PageSize);
             // Newest first by localId. For page 2 with PageSize 5, rows 6 to 10 are shown.
             mapItems = mapItems.OrderByDescending(x => x.localId).Skip((page - 1) * PageSize).Take(PageSize).ToList();
             itemList.numItems = mapItems.Count;

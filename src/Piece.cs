@@ -695,6 +695,15 @@ public class Piece : MonoBehaviour
             global::GameManager.instance.CloseAllRanges();
             global::GameManager.instance.isShowingMoveRange = true;
             UIManager.instance.switthMoveOrAtk();
+            // A hero stepping onto the open door goes on to the next stage, as the tower advances.
+            var door = global::GameManager.instance.doors[0];
+            if (playerType == PlayerType.Player && door.activeSelf && (Vector2) transform.position == (Vector2) door.transform.position)
+            {
+                door.SetActive(false);
+                global::GameManager.instance.levelStage++;
+                apPoint = maxApPoint;
+                global::GameManager.instance.setTowerCharacter();
+            }
         }
     }
 

@@ -60,6 +60,9 @@ namespace UnityEngine.Networking
 
         internal bool Poll()
         {
+            // Frames run on simulated time with no sleeping, so a frame waits (a few seconds at most)
+            // for the answer rather than running ahead of the server.
+            if (task != null && !task.IsCompleted) task.Wait(TimeSpan.FromSeconds(10));
             if (task == null || !task.IsCompleted) return false;
             if (result == Result.InProgress)
             {

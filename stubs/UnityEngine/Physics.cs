@@ -12,8 +12,11 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public float mass = 1;
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) =>
-            velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.deltaTime;
+        public bool isKinematic;   // moved only by its transform or velocity: forces do nothing
+        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        {
+            if (!isKinematic) velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.deltaTime;
+        }
     }
 
     public class Collider2D : Behaviour
