@@ -54,6 +54,11 @@ public class GamePlayer
             output.WriteLine("命令格式错误: " + line);
             return true;
         }
+        catch (Exception e)
+        {
+            // As in Unity, an exception from a handler is logged and the game goes on.
+            Debug.LogException(e);
+        }
         Engine.Run(framesAfterCommand);
         return true;
     }

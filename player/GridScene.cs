@@ -57,6 +57,7 @@ public static class GridScene
         enemyPiece.playerType = PlayerType.Enemy;
         enemyPiece.playerNumber = 2;
         enemyPiece.enemyFireBall = enemyBullet;
+        enemyPiece.fireBall = bullet;   // a hero's shot at this piece is made from the tapped piece's fireBall
 
         // The GameManager object: DataManager first, so the save is loaded before GameManager.Start.
         var gmObj = new GameObject("GameManager");

@@ -168,7 +168,7 @@ public class LevelListWindow : Window
                 item.GetChild("nameText").text = data.name;
                 item.GetChild("authorText").text = data.author;
                 var downBtn = item.GetChild("downBtn").asButton;
-                downBtn.visible = isMine || isInGame;
+                downBtn.visible = true;
                 downBtn.data = data;
                 // Records the row's position within the current page. downLevel uses it to find
                 // the entry in mapItems, so it is valid only while that page is loaded.
