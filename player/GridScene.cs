@@ -143,6 +143,7 @@ public static class GridScene
         gm.whiteCell = green;
         gm.doors = new List<GameObject> { door };
         gm.pieces = new[] { hero };
+        gm.selected = hero;   // TilemapClick reads it on the first tap, before any piece is tapped
         gm.cells = new GameObject[0];
     }
 

@@ -72,9 +72,9 @@ public class AchievementWindow : Window
                         item.GetController("isFinish").selectedIndex = 1;
                     }
                     item.GetChild("stepText").text = aq.step + "/" + data.completed_step;
-                    // A getReward of 0 means unclaimed. The handler sets it to 1 and saves, so
-                    // later renders add no handler.
-                    if (aq.getReward == 0)
+                    // A finished row with a getReward of 0 is unclaimed. The handler sets it to 1
+                    // and saves, so later renders add no handler.
+                    if (aq.getReward == 0 && aq.step >= data.completed_step)
                     {
                         item.GetChild("receiveBtn").grayed = false;
                         item.GetChild("notfinishText").text = "阶段完成";

@@ -121,8 +121,8 @@ public class DataManager : SingletonMono<DataManager>
                 saveGame();
                 return;
             }else{
-
-                UIManager.instance.showTip("子弹不足", 2f);
+                // In battle (costAp) the tip shows on the battle UI, in the main menu on MainUI.
+                if (costAp) UIManager.instance.showTip("子弹不足", 2f); else SingletonMono<MainUI>.GetInstance().showTip("子弹不足", 2f);
             }
         }
     }

@@ -178,13 +178,13 @@ public class InventoryWindow : Window
             SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponId = 0;
             SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponType = 0;
         }
-        if (equipIds[0] == 1 && equipIds[1] == 0)
+        if (equipIds[0] != 0 && equipIds[1] == 0)
         {
             SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponId = equipIds[0];
             var info = SingletonMono<DataManager>.GetInstance().inventoryInfos.Find(x => x.id == equipIds[0]);
             SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponType = info.typeId;
         }
-        if (equipIds[0] == 0 && equipIds[1] == 1)
+        if (equipIds[0] == 0 && equipIds[1] != 0)
         {
             SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponId = equipIds[1];
             var info = SingletonMono<DataManager>.GetInstance().inventoryInfos.Find(x => x.id == equipIds[1]);
@@ -292,7 +292,7 @@ public class InventoryWindow : Window
     }
     Controller selectIndex;
     int selectEquipId = 0;
-    int selectEquipIndex = 0;
+    int selectEquipIndex = -1;
     GTextField equipDescText;
 
     GTextField currentWeaponText;

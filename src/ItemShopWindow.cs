@@ -152,22 +152,20 @@ public class ItemShopWindow : Window
         {
             if (info.statName == "defeatExp")
             {
-                // Adds info.value once no matter the amount bought, while the tip says 3 per unit
-                // bought.
-                SingletonMono<DataManager>.GetInstance().extraExpTurn += info.value;
+                SingletonMono<DataManager>.GetInstance().extraExpTurn += info.value * num;
                 SingletonMono<MainUI>.GetInstance().showTip(3 * num + "场战斗内经验+100%", 2);
             }
             else if (info.statName == "exp")
             {
                 SingletonMono<DataManager>.GetInstance().addExp(info.value * num, false);
-                SingletonMono<MainUI>.GetInstance().showTip("获得经验值:" + info.value, 2);
+                SingletonMono<MainUI>.GetInstance().showTip("获得经验值:" + info.value * num, 2);
             }
             else
             {
-                // Returns early at full health without saving, though the money was already taken
-                // above.
+                // At full health nothing is bought, so the money is given back.
                 if (SingletonMono<DataManager>.GetInstance().playerInfos[0].hp >= SingletonMono<DataManager>.GetInstance().playerInfos[0].maxHp)
                 {
+                    SingletonMono<DataManager>.GetInstance().money += info.price * num;
                     SingletonMono<MainUI>.GetInstance().showTip("血量已满", 2);
                     return;
                 }

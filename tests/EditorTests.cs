@@ -80,7 +80,7 @@ public class EditorTests : IDisposable
         Assert.Contains("titleText: 我的关卡列表", screen);
         Assert.Contains("nameText: 共享关卡", Row(screen, "list", 0));
         var copy = Saved(game).levels.Last();
-        Assert.Equal((0, 14, new[] { 5 }), (copy.id, copy.localId, copy.mapIds.ToArray()));
+        Assert.Equal((0, 14, "5"), (copy.id, copy.localId, string.Join(",", copy.mapIds)));
     }
 
     [Fact]
@@ -188,12 +188,12 @@ public class EditorTests : IDisposable
 
         game.Run("click mapListPanel/list/1/addBtn", "click mapListPanel/saveLvelBtn");
         var level = Saved(game).levels.Last();
-        Assert.Equal(("新关卡", 14, 0, new[] { 106 }), (level.name, level.localId, level.id, level.mapIds.ToArray()));
+        Assert.Equal(("新关卡", 14, 0, "106"), (level.name, level.localId, level.id, string.Join(",", level.mapIds)));
         Assert.Equal(14, PlayerPrefs.GetInt("localLevelId"));
 
         game.Run("click mapListPanel/uploadMapBtn");
         Assert.Contains("上传成功，去玩家关卡查看吧", game.Show());
-        Assert.Equal(("新关卡", 14, new[] { 106 }), (GameServer.levels[0].name, GameServer.levels[0].localId, GameServer.levels[0].mapIds.ToArray()));
+        Assert.Equal(("新关卡", 14, "106"), (GameServer.levels[0].name, GameServer.levels[0].localId, string.Join(",", GameServer.levels[0].mapIds)));
         Assert.Equal(1, Saved(game).levels.Find(l => l.localId == 14).id);
         Assert.Equal(1, PlayerPrefs.GetInt("createlevelId"));
     }
@@ -210,8 +210,10 @@ public class EditorTests : IDisposable
         Assert.Same(tiles[1], tilemap.GetTile(new Vector3Int(0, 5, 0)));
         Assert.Equal(2, tilemap.GetTilesBlock(tilemap.cellBounds).Count(t => t != null));
 
-        game.Run("click levelListPanel/newLevelBtn", "click mapListPanel/newMapBtn");
-        Assert.Empty(tilemap.GetTilesBlock(tilemap.cellBounds).Where(t => t != null));
+        // The editor's own panel (art) is not here: the map list is opened again as a level's view would.
+        CreateGameManager.GetInstance().showList(new System.Collections.Generic.List<int>());
+        game.Run("click mapListPanel/newMapBtn");
+        Assert.DoesNotContain(tilemap.GetTilesBlock(tilemap.cellBounds), t => t != null);
         Assert.Equal("", CreateGameManager.GetInstance().tileItems);
         Assert.DoesNotContain("ListPanel", game.Show());
     }
