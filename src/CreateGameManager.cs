@@ -47,12 +47,13 @@ public class CreateGameManager : SingletonMono<CreateGameManager>
         var tip = UIPackage.CreateObject("Package1", "createTipPanel").asCom;
         tip.GetChild("tipText").text = text;
         GRoot.inst.AddChild(tip);
-        StartCoroutine(HideTip(tip));
+        // On FairyGUI's timers, so the tip goes after 2 seconds even when the scene changes meanwhile.
+        Timers.inst.StartCoroutine(HideTip(tip));
     }
 
     IEnumerator HideTip(GObject tip)
     {
-        yield return new WaitForSeconds(2f);
+        yield return 2f;
         tip.RemoveFromParent();
     }
 

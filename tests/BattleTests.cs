@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class BattleTests
 {
-    static TestGame Battle(int level = 1, int seed = 3) => new TestGame("grid", beforeStart: dir =>
+    static TestGame Battle(int level = 1, int seed = 1) => new TestGame("grid", beforeStart: dir =>
     {
         File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"ints\":{\"level\":" + level + "},\"strings\":{}}");
         UnityEngine.Random.InitState(seed);

@@ -193,6 +193,8 @@ public class EditorTests : IDisposable
 
         game.Run("click mapListPanel/uploadMapBtn");
         Assert.Contains("上传成功，去玩家关卡查看吧", game.Show());
+        game.Run("wait 2");
+        Assert.DoesNotContain("createTipPanel", game.Show());
         Assert.Equal(("新关卡", 14, "106"), (GameServer.levels[0].name, GameServer.levels[0].localId, string.Join(",", GameServer.levels[0].mapIds)));
         Assert.Equal(1, Saved(game).levels.Find(l => l.localId == 14).id);
         Assert.Equal(1, PlayerPrefs.GetInt("createlevelId"));

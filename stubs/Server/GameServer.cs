@@ -18,7 +18,7 @@ namespace GameServerStandIn
 
     /// <summary>
     /// The calls the game makes, relative to GAME_SERVER_URL: POST addchess, GET levellist?page=,
-    /// GET maplist?id=&amp;page=, POST addmap, POST addlevel; GET chesslist lists the scores taken.
+    /// GET maplist?id=&amp;page=, POST addmap, POST addlevel.
     /// </summary>
     public static class GameServer
     {
@@ -98,9 +98,6 @@ namespace GameServerStandIn
                     log($"addchess: #{s.id} name={s.name} score={s.score} weapon_id={s.weapon_id} level={s.level}");
                     return new { code = 0, msg = "success", id = s.id };
                 }
-                case "GET chesslist":
-                    log("chesslist: " + scores.Count + " scores");
-                    return new { code = 0, data = scores.OrderByDescending(s => s.score).ToList() };
                 case "GET levellist":
                 {
                     int page = Int(query["page"]);
