@@ -1038,9 +1038,9 @@ public class GameManager : SingletonMono<GameManager>
             foreach (Vector2 cell in moveList)
             {
                 float pd = Vector2.Distance(cell, choosedTarget.transform.position);
-                if (!checkPosContainsObj(cell) && pd> maxPd)
+                if (!checkPosContainsObj(cell) && pd < maxPd)
                 {
-                    pd = maxPd;
+                    maxPd = pd;
                     pos = new Vector2(cell.x, cell.y);
                     foundpos = true;
                 }

@@ -177,15 +177,15 @@ public class BattleTests
         var shooter = Place(Enemy(0), 13, 9);
         shooter.attackRange = 3;
         shooter.atk = 4;
-        var walker = Place(Enemy(1), 8, 6);
-        walker.atk = 0;
+        var walker = Place(Enemy(1), 6, 6);   // 7 away: chases, but its 5 AP cannot reach striking range
+        (walker.atk, walker.attackRange, walker.maxApPoint) = (0, 1, 5);
         int hp = Hero.hp;
         g.Run("click dialogPanel/skipBtn", "click battlePanel/endBtn");
         Assert.Equal("电脑行动中...", Text("battlePanel/turnText"));
         Assert.True(GamePlayer.Find("battlePanel/endBtn").grayed);
         g.Run("wait 20");
         Assert.Equal(hp - 4 * (1 + (shooter.maxApPoint - 4) / 3), Hero.hp);   // a shot for each 3 AP over 3
-        Assert.True(Vector2.Distance(walker.transform.position, Hero.transform.position) < 5);
+        Assert.Equal(At(11, 6), walker.transform.position);   // the reachable cell nearest the hero
         Assert.Equal("玩家回合", Text("battlePanel/turnText"));
         Assert.Equal(7, Hero.apPoint);
     }
