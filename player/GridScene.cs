@@ -85,16 +85,7 @@ public static class GridScene
         astar.AddComponent<AStarGrid>().collidableMap = envMap;
         astar.AddComponent<AStarPathfinding>();
 
-        var soundObj = new GameObject("SoundManager");
-        var sound = soundObj.AddComponent<SoundManager>();
-        sound.btnSound = soundObj.AddComponent<AudioSource>();
-        sound.walkSound = soundObj.AddComponent<AudioSource>();
-        sound.bgm = soundObj.AddComponent<AudioSource>();
-        sound.bgm.loop = true;
-        sound.successSound = soundObj.AddComponent<AudioSource>();
-        sound.failSound = soundObj.AddComponent<AudioSource>();
-        sound.shootSound = soundObj.AddComponent<AudioSource>();
-        sound.hitSound = soundObj.AddComponent<AudioSource>();
+        var sound = Scenes.AddSoundManager();
 
         new GameObject("EventSystem").AddComponent<EventSystem>();
         new GameObject("RequestUtility").AddComponent<RequestUtility>().baseUrl = Scenes.ServerUrl();
