@@ -756,11 +756,9 @@ public class DataManager : SingletonMono<DataManager>
         // Loops while the experience pool is more than the amount still needed, so reaching
         // exactly the needed amount does not level up. Leftover experience carries into the new
         // level.
-        while (sumExp - (playerInfo.maxExp - playerInfo.exp) > 0)
+        while (sumExp > playerInfo.maxExp)
         {
-            // playerInfo.exp is not reset inside the loop, so each later level subtracts maxExp
-            // minus the old exp.
-            sumExp -= (playerInfo.maxExp - playerInfo.exp);
+            sumExp -= playerInfo.maxExp;
             this.levelUp();
             levelUp = true;
         }

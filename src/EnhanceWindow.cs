@@ -172,9 +172,9 @@ public class EnhanceWindow : Window
         EnhanceQuantity enhanceItem = SingletonMono<DataManager>.GetInstance().gameData.enhanceQuantities.Find(x => x.id == item.id);
         countBar.max = 4;
         countBar.value = 0;
-        // Types up to 4 are weapons and add 4 attack per level; others add 8 hp per level, so
-        // level 3 gives atk:+12 or hp:+24.
-        addStatText.text = item.typeId <= 4 ? ("atk:+" + (item.level * 4).ToString()) : ("hp:+" + (item.level * 8).ToString());
+        // Types up to 4 are weapons and add 4 attack per level; others add 4 hp per level, so
+        // level 3 gives atk:+12 or hp:+12.
+        addStatText.text = item.typeId <= 4 ? ("atk:+" + (item.level * 4).ToString()) : ("hp:+" + (item.level * 4).ToString());
         if (enhanceItem != null)
         {
             countBar.value = enhanceItem.num;

@@ -126,6 +126,7 @@ public class EquipShopWindow : Window
             SingletonMono<DataManager>.GetInstance().addInventoryQuantity(selectItemId, 1);
             this.switchShowType();
             SingletonMono<DataManager>.GetInstance().saveGame();
+            SingletonMono<MainUI>.GetInstance().setStatus();
             this.moneyText.text = SingletonMono<DataManager>.GetInstance().money.ToString();
         }
         // Bag refresh runs even when the selected id was not found, so the owned list always

@@ -195,6 +195,7 @@ public class GiftWindow : Window
 		SingletonMono<MainUI>.GetInstance().showTip("突破成功", 2f);
 		this.refreshGiftList();
 		SingletonMono<DataManager>.GetInstance().saveGame();
+		SingletonMono<MainUI>.GetInstance().setStatus();
 	}
 
 	private void RenderTypeBtn(int index, GObject obj)

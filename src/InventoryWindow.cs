@@ -139,6 +139,7 @@ public class InventoryWindow : Window
             SingletonMono<DataManager>.GetInstance().addInventoryQuantity(selectItemId, -qt.num);
             SingletonMono<DataManager>.GetInstance().money += money;
             SingletonMono<DataManager>.GetInstance().saveGame();
+            SingletonMono<MainUI>.GetInstance().setStatus();
             SingletonMono<MainUI>.GetInstance().showTip("得到金钱:" + money, 2);
             // Shrinks the grid by one because the sold stack leaves the list; setting
             // equipList.numItems to itself forces a redraw.
@@ -351,12 +352,12 @@ public class InventoryWindow : Window
         base.OnShown();
         itemList.numItems = SingletonMono<DataManager>.GetInstance().inventoryQuantities.Count;
         updateEquipName();
-        // The gift tutorial dialog opens only while it is unskipped and tutorials are enabled in
+        // The inventory tutorial dialog opens only while it is unskipped and tutorials are enabled in
         // the save.
-        if (SingletonMono<DataManager>.GetInstance().gameData.skipGiftTutorial == 0 && SingletonMono<DataManager>.GetInstance().save.showTutorial == 1)
+        if (SingletonMono<DataManager>.GetInstance().gameData.skipInventoryTutorial == 0 && SingletonMono<DataManager>.GetInstance().save.showTutorial == 1)
         {
             var window = new DialogWindow();
-            window.type = "gift";
+            window.type = "inven";
             window.Show();
             window.setTextIndex(31);
             window.showNextText();

@@ -139,6 +139,7 @@ public class JewelryShopWindow : ShopWindowBase
             switchShowType();
             Debug.Log(info.ToString());
             SingletonMono<DataManager>.GetInstance().saveGame();
+            SingletonMono<MainUI>.GetInstance().setStatus();
 
             moneyText.text = SingletonMono<DataManager>.GetInstance().money.ToString();
         }

@@ -35,6 +35,7 @@ public class WindowTests
         Assert.Contains("== dialogPanel ==", game.Show());
         game.Run("click dialogPanel/skipBtn", "click inventoryPanel/closeBtn", "click mainPanel/inventoryBtn");
         Assert.DoesNotContain("== dialogPanel ==", game.Show());
+        Assert.Equal((1, 0), (data.gameData.skipInventoryTutorial, data.gameData.skipGiftTutorial));
 
         game.Run("click inventoryPanel/unequipBtn", "click inventoryPanel/list/1");
         Assert.Contains("制式突击步枪", Line("text nameText"));
@@ -136,6 +137,11 @@ public class WindowTests
         hero.hp = 10;
         game.Run("click itemShopPanel/quantityList/1", "click itemShopPanel/buyBtn");
         Assert.Equal((32, 850), (hero.hp, data.money));
+        game.Run("click itemShopPanel/shopList/" + Row(7), "click itemShopPanel/quantityList/0", "click itemShopPanel/buyBtn", "click itemShopPanel/buyBtn");
+        Assert.Equal((1, 40), (hero.level, hero.exp));
+        game.Run("click itemShopPanel/buyBtn");
+        Assert.Equal((2, 20, 48, 7), (hero.level, hero.exp, hero.maxExp, hero.statPoint));
+        Assert.Contains("等级：2", game.Show());
         game.Run("click itemShopPanel/shopList/" + Row(49), "click itemShopPanel/quantityList/0", "click itemShopPanel/buyBtn");
         Assert.Equal(3, data.extraExpTurn);
         game.Run("click itemShopPanel/typeList/1", "click itemShopPanel/shopList/0", "click itemShopPanel/quantityList/1", "click itemShopPanel/buyBtn");
