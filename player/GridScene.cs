@@ -47,11 +47,13 @@ public static class GridScene
         var collideCell = Engine.CreatePrefab("collideCell");
         collideCell.tag = "Obstacle";
         collideCell.AddComponent<ColliderCell>();
-        collideCell.AddComponent<BoxCollider2D>().isTrigger = true;
+        var cellBox = collideCell.AddComponent<BoxCollider2D>();
+        cellBox.isTrigger = true;
+        cellBox.size = PieceBox;
         var enemy = Engine.CreatePrefab("piece");
         enemy.tag = "Piece";
         enemy.AddComponent<SpriteRenderer>();
-        enemy.AddComponent<BoxCollider2D>();
+        enemy.AddComponent<BoxCollider2D>().size = PieceBox;
         enemy.AddComponent<Rigidbody2D>().isKinematic = true;
         var enemyPiece = enemy.AddComponent<Piece>();
         enemyPiece.playerType = PlayerType.Enemy;
@@ -100,7 +102,7 @@ public static class GridScene
         var hero = new GameObject("hero") { tag = "Player" };
         hero.transform.position = new Vector3(13, 6, 0);
         hero.AddComponent<SpriteRenderer>();
-        hero.AddComponent<BoxCollider2D>();
+        hero.AddComponent<BoxCollider2D>().size = PieceBox;
         hero.AddComponent<Rigidbody2D>().isKinematic = true;
         var heroPiece = hero.AddComponent<Piece>();
         heroPiece.id = 1;
@@ -154,6 +156,10 @@ public static class GridScene
         return go;
     }
 
+    // Pieces and obstacle cells are smaller than a boss's 0.8, so a 0.3 shake does not reach a
+    // neighbour's box; the 0.2 bullet spawned 0.3 above the shooter touches only what it flies into.
+    static readonly Vector2 PieceBox = new Vector2(0.6f, 0.6f);
+
     static GameObject BulletPrefab(string name, System.Type script)
     {
         var go = Engine.CreatePrefab(name);
@@ -161,7 +167,7 @@ public static class GridScene
         go.AddComponent<Rigidbody2D>();
         var box = go.AddComponent<BoxCollider2D>();
         box.isTrigger = true;
-        box.size = new Vector2(0.5f, 0.5f);
+        box.size = new Vector2(0.2f, 0.2f);
         return go;
     }
 

@@ -108,17 +108,19 @@ public class BattleInvenWindow : Window
         if (selectItemId <= 0) return;
         InventoryItem item = SingletonMono<DataManager>.GetInstance().inventoryInfos.Find(x => x.id == selectItemId);
         if (item == null) return;
-        // Only type 7 items with statName "defeatExp" have an effect here, adding their value to
-        // extraExpTurn; others only trigger a save.
+        // Only type 7 items with statName "defeatExp" have an effect here, using one up and adding
+        // their value to extraExpTurn; others only trigger a save.
         if (item.typeId == 7)
         {
             if (item.statName == "defeatExp")
             {
+                SingletonMono<DataManager>.GetInstance().addInventoryQuantity(selectItemId, -1);
                 SingletonMono<DataManager>.GetInstance().extraExpTurn += item.value;
             }
         }
 
         SingletonMono<DataManager>.GetInstance().saveGame();
+        qts = SingletonMono<DataManager>.GetInstance().inventoryQuantities.FindAll(x => new List<int>() { 49 }.Contains(x.id));
         itemList.numItems = qts.Count;
     }
 

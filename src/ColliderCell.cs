@@ -13,9 +13,8 @@ public class ColliderCell : MonoBehaviour
     {
         if (col.CompareTag("Piece"))
         {
-            // The tile cleared is the piece's truncated cell, while the list removal matches this
-            // cell's own position.
-            Vector3Int pos = new Vector3Int((int)col.transform.position.x, (int)col.transform.position.y, 0);
+            // The tile cleared is this cell's own truncated position, the one the list removal matches.
+            Vector3Int pos = new Vector3Int((int)transform.position.x, (int)transform.position.y, 0);
             GameManager.instance.obstacleList.RemoveAll(e => {
                 return e.transform.position == transform.position;
             });

@@ -563,7 +563,7 @@ public class GameManager : SingletonMono<GameManager>
                 {
                     upPercent += 1.1f;
                 }
-                enemyPiece.defeatExp *= Mathf.CeilToInt((float)(levelStage / 10));
+                enemyPiece.defeatExp *= Mathf.CeilToInt(levelStage / 10f);
                 // Applies to any enemy whose id equals bossId, not only the one flagged isBoss.
                 if(enemyPiece.id == bossId)
                 {
@@ -602,6 +602,7 @@ public class GameManager : SingletonMono<GameManager>
                 
             }
             enemyPiece.hp = enemyPiece.maxHp;
+            enemyPiece.apPoint = enemyPiece.maxApPoint;
             enemyPiece.SetStandCell(true);
             enemyPiece.setSprite("monster_" + enemyPiece.id);
             enemyPiece.updateUI();
@@ -794,9 +795,10 @@ public class GameManager : SingletonMono<GameManager>
                         Vector2 currentPos = piece.transform.position;
                         Vector2 targetPos = new Vector2(x, y);
                         // Runs one A* search per candidate cell, up to (2·apPoint+1)² searches,
-                        // which is 1681 when apPoint is 20. A cell is kept only when its path has
-                        // at most apPoint nodes and holds no obstacle.
-                        if (SingletonMono<AStarPathfinding>.GetInstance().FindPath(currentPos, targetPos).Count <= apPoint && obstacleList.Find(e => e.transform.position.x == x && e.transform.position.y == y)==null)
+                        // which is 1681 when apPoint is 20. A cell is kept only when a path of
+                        // at most apPoint nodes reaches it and it holds no obstacle.
+                        int pathCount = SingletonMono<AStarPathfinding>.GetInstance().FindPath(currentPos, targetPos).Count;
+                        if (pathCount > 0 && pathCount <= apPoint && obstacleList.Find(e => e.transform.position.x == x && e.transform.position.y == y)==null)
                         {
                             coverTilemap.SetTile(new Vector3Int(x, y, 0), tileMapClick.greenCell);
                             moveList.Add(new Vector2(x, y));
@@ -819,6 +821,10 @@ public class GameManager : SingletonMono<GameManager>
         }
         Piece piece = selected.GetComponent<Piece>();
         isShowAttackRange = true;
+        foreach (Piece go in enemyPieces)
+        {
+            go.attackable = false;
+        }
         int attackrange = piece.attackRange;
         int attackMinRange = piece.attackMinRange;
         Vector2 centerPos = selected.transform.position;

@@ -209,16 +209,17 @@ public class Piece : MonoBehaviour
         // These are reset before the gifts are summed, so repeated weapon changes do not stack
         // bonuses.
         criticalDamageRate = 200;
+        beatBackRate = 0;
         apCostReduce = 0;
         bulletLoadIncrese = 0;
         lukIncreseRate = 1;
         foreach (var qt in DataManager.GetInstance().giftQuantities)
         {
             var gift = DataManager.GetInstance().gifts.Find(x => x.id == qt.id && x.type != "global");
-            if (gift != null && gift.gunType == weaponId)
+            if (gift != null && gift.gunType == weapon.typeId)
             {
                 // A gift adds value times owned count. Value 3 held twice adds 6. Only non-global
-                // gifts whose gunType equals this piece's weaponId field count.
+                // gifts whose gunType equals the equipped weapon's type count.
                 this[gift.statName] = (int) this[gift.statName] + gift.value * qt.num;
             }
         }
@@ -807,6 +808,12 @@ public class Piece : MonoBehaviour
                     SingletonMono<SoundManager>.GetInstance().failSound.Play();
                     DataManager.GetInstance().playerInfos[0].hp = hp;
                     UIManager.instance.gameEndPanel.gameEndText.text = "失败";
+                    // Each battle fought uses up one battle of the double-exp scroll.
+                    if (DataManager.GetInstance().extraExpTurn > 0)
+                    {
+                        DataManager.GetInstance().extraExpTurn--;
+                        DataManager.GetInstance().saveGame();
+                    }
                 }
             }
 
@@ -950,6 +957,12 @@ public class Piece : MonoBehaviour
 
     public void setWinItem()
     {
+        // Each battle fought uses up one battle of the double-exp scroll.
+        if (DataManager.GetInstance().extraExpTurn > 0)
+        {
+            DataManager.GetInstance().extraExpTurn--;
+            DataManager.GetInstance().saveGame();
+        }
         global::GameManager.instance.winItems.Clear();
         global::GameManager.instance.sellMoney = 0;
         if (global::GameManager.instance.levelId == -10)
@@ -1084,12 +1097,12 @@ public class Piece : MonoBehaviour
                 }
                 else
                 {
-                    pieceInstance.transform.DOPunchPosition(global::GameManager.instance.attackTarget.transform.position
+                    var target = global::GameManager.instance.attackTarget.GetComponent<Piece>();
+                    pieceInstance.transform.DOPunchPosition(target.transform.position
                         - pieceInstance.transform.position, 0.5f, 1, 1).OnComplete(() =>
                     {
                         SingletonMono<SoundManager>.GetInstance().playSound("hit");
-                        global::GameManager.instance.attackTarget.GetComponent<Piece>()
-                            .changeHp(-pieceInstance.atk);
+                        target.changeHp(-pieceInstance.atk);
                     });
                 }
             }

@@ -171,6 +171,48 @@ public class BattleTests
     }
 
     [Fact]
+    public void ShotHitsOnlyThePieceBesideAndAPushIntoARockClearsItsTile()
+    {
+        var g = Battle();
+        var beside = Place(Enemy(0), 12, 6);
+        var above = Place(Enemy(1), 13, 7);
+        beside.hp = beside.maxHp = above.hp = above.maxHp = 100;
+        Wall((11, 6));
+        g.Run("click dialogPanel/skipBtn", "tap 13 6", "click battlePanel/interactPanel/reloadBtn", "tap 12 6", "wait 1");
+        Assert.Equal(100 - int.Parse(Text("battlePanel/damageText")), beside.hp);   // no 二次伤害 from the shake
+        Assert.Equal(100, above.hp);
+
+        var rock = Gm.obstacleList[0];
+        Gm.colliderTilemap.SetTile(new Vector3Int((int)rock.transform.position.x, (int)rock.transform.position.y, 0), null);
+        rock.transform.position = At(12, 9);
+        Wall((12, 9));
+        Place(beside, 12, 8);
+        Place(above, 5, 5);
+        Place(Hero, 12, 7).apPoint = 7;
+        Hero.pushDistance = 1;
+        g.Run("tap 12 7", "click battlePanel/interactPanel/attackBtn", "tap 12 8", "wait 1");
+        Assert.Equal("二次伤害", Text("battlePanel/tipText"));
+        Assert.Null(Gm.colliderTilemap.GetTile(new Vector3Int(12, 9, 0)));
+        Assert.DoesNotContain(rock, Gm.obstacleList);
+        Assert.Equal(3, SingletonMono<AStarPathfinding>.GetInstance().FindPath(At(12, 7), At(12, 10)).Count);
+    }
+
+    [Fact]
+    public void MeleeBlowLandsOnItsTargetWhenTheNextEnemyLooksElsewhere()
+    {
+        var g = Battle();
+        foreach (var e in Gm.enemyPieces.Skip(2).ToList()) e.changeHp(-9999);
+        var far = Place(Enemy(0), 0, 0);
+        (far.atk, far.hp) = (0, 100);
+        var melee = Place(Enemy(1), 13, 7);   // acts first, swinging each second while AP is over 3
+        (melee.atk, melee.attackRange, melee.maxApPoint) = (2, 1, 10);
+        int hp = Hero.hp;
+        g.Run("click dialogPanel/skipBtn", "click battlePanel/endBtn", "wait 20");
+        Assert.DoesNotContain("Exception", g.log.ToString());
+        Assert.Equal(hp - 4, Hero.hp);   // the second blow lands after the far enemy has cleared the target
+    }
+
+    [Fact]
     public void EnemiesMoveAndAttackThenTheTurnReturns()
     {
         var g = Battle();
@@ -241,6 +283,7 @@ public class BattleTests
         g.Run("wait 1");
         Assert.Equal("2/90", Text("battlePanel/stageText"));
         Assert.InRange(Gm.enemyPieces.Count, 3, 4);
+        Assert.All(Gm.enemyPieces, e => Assert.Equal((e.maxApPoint, true), (e.apPoint, e.defeatExp > 0)));   // full AP, exp below stage 10
         Hero.changeHp(-9999);
         g.Run("wait 1");
         Assert.Equal("结束", Text("winDetailPanel/resultText"));
@@ -257,7 +300,7 @@ public class BattleTests
         Assert.Equal("双倍经验卷轴", Text("battleInvenPanel/list/0/nameText"));
         Assert.Equal("2", Text("battleInvenPanel/list/0/numText"));
         g.Run("click battleInvenPanel/list/0", "click battleInvenPanel/closeBtn");
-        Assert.Equal(3, g.data.extraExpTurn);
+        Assert.Equal((3, 1), (g.data.extraExpTurn, g.data.getInventoryQuantity(49)));
         Assert.Null(GamePlayer.Find("battleInvenPanel"));
 
         var e = Enemy();
@@ -266,6 +309,8 @@ public class BattleTests
         Assert.Contains("buff panel of piece(Clone): 流血  2", g.Show());
         g.Run("release BuffBtn");
         Assert.DoesNotContain("buff panel", g.Show());
+        foreach (var left in Gm.enemyPieces.ToList()) left.changeHp(-9999);
+        Assert.Equal(2, new TestGame(dataDir: g.dataDir).data.extraExpTurn);   // a battle fought
     }
 
     // ---- the rules ----
@@ -306,6 +351,9 @@ public class BattleTests
         Assert.Equal('+', Cell(g, 15, 11));   // 5.4 units, 7 steps
         Assert.Equal('.', Cell(g, 8, 3));     // 5.8 units but 8 steps
         Assert.Equal('.', Cell(g, 7, 8));     // 6.3 units but 8 steps
+        Wall((12, 9), (14, 9), (13, 10), (13, 8));
+        g.Run("tap 13 6", "click battlePanel/interactPanel/moveBtn");
+        Assert.Equal('.', Cell(g, 13, 9));    // 3 units but closed in
     }
 
     [Fact]
@@ -319,6 +367,27 @@ public class BattleTests
         Hero.pushDistance = 1;
         g.Run("tap 13 6", "click battlePanel/interactPanel/attackBtn");
         Assert.Equal(new[] { 'x', '.' }, new[] { Cell(g, 13, 9), Cell(g, 11, 9) });
+        var e = Place(Enemy(), 13, 9);
+        g.Run("tap 13 6", "click battlePanel/interactPanel/attackBtn");
+        Assert.True(e.attackable);
+        Place(Hero, 13, 1);
+        g.Run("tap 13 1", "click battlePanel/interactPanel/attackBtn");
+        Assert.False(e.attackable);   // 8 away after the move
+    }
+
+    [Fact]
+    public void WeaponGiftsCountOnlyForTheEquippedTypeAndOnce()
+    {
+        var g = Battle();
+        g.data.addGiftQuantity(7, 2);    // rifle: AP back on a kill
+        g.data.addGiftQuantity(11, 1);   // sniper: magazine
+        g.data.addGiftQuantity(24, 2);   // melee: strike back
+        Hero.initPlayer();
+        Hero.setWeapon(2);
+        Assert.Equal((0, 1), (Hero.killRecoverAp, Hero.bulletLoadIncrese));
+        Hero.initPlayer();
+        Hero.setWeapon(4);
+        Assert.Equal(20, Hero.beatBackRate);
     }
 
     [Fact]
