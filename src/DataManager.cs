@@ -747,6 +747,22 @@ public class DataManager : SingletonMono<DataManager>
         return result;
     }
 
+    /// <summary>
+    /// Raises the progress of achievement id by num, making its record on first use. It is written
+    /// by the next saveGame.
+    /// </summary>
+    public void addAchieveStep(int id, int num = 1)
+    {
+        var aq = gameData.achieveQt.Find(x => x.id == id);
+        if (aq == null)
+        {
+            aq = new AchievementQuantity();
+            aq.id = id;
+            gameData.achieveQt.Add(aq);
+        }
+        aq.step += num;
+    }
+
     public bool addExp(int value, bool showTip = false)
     {
         var playerInfo = playerInfos[0];

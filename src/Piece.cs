@@ -862,6 +862,11 @@ public class Piece : MonoBehaviour
                 playerPiece.updateUI();
             }
             
+            DataManager.GetInstance().addAchieveStep(4);
+            if (isBoss)
+            {
+                DataManager.GetInstance().addAchieveStep(5);
+            }
             global::GameManager.instance.playerPiecs[0].addExp(defeatExp);
 
             global::GameManager.instance.totalMoney += defeatMoney;
@@ -888,6 +893,7 @@ public class Piece : MonoBehaviour
                     else
                     {
                         global::GameManager.instance.levelStage++;
+                        DataManager.GetInstance().addAchieveStep(6);
                         global::GameManager.instance.playerPiecs[0].apPoint =
                             global::GameManager.instance.playerPiecs[0].maxApPoint;
                         global::GameManager.instance.setTowerCharacter();
@@ -924,7 +930,11 @@ public class Piece : MonoBehaviour
                         // unlockLevel is only ever raised, to one past the saved "level".
                         if (lv + 1 > DataManager.GetInstance().unlockLevel)
                         {
-                            
+                            // Each level cleared for the first time is one more step of the
+                            // level achievements.
+                            DataManager.GetInstance().addAchieveStep(1);
+                            DataManager.GetInstance().addAchieveStep(2);
+                            DataManager.GetInstance().addAchieveStep(3);
                             DataManager.GetInstance().unlockLevel = lv + 1;
                         }
                     }

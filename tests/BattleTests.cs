@@ -257,6 +257,22 @@ public class BattleTests
     }
 
     [Fact]
+    public void WinAndKillsRaiseAchievementsAndAFinishedOnePaysOnce()
+    {
+        var g = Battle();
+        int kills = Gm.enemyPieces.Count;
+        KillAllButFirst();
+        Place(Enemy(), 13, 9).hp = 1;
+        g.Run("click dialogPanel/skipBtn", "tap 13 6", "click battlePanel/interactPanel/reloadBtn", "tap 13 9", "click winDetailPanel/returnBtn");
+        int money = g.data.money;
+        g.Run("click mainPanel/achievementBtn");
+        Assert.Equal(new[] { "1/1", "1/5", kills + "/10" }, new[] { 0, 1, 3 }.Select(i => Text("achievementPanel/list/" + i + "/stepText")));
+        g.Run("click achievementPanel/list/3", "click achievementPanel/list/0", "click achievementPanel/list/0");
+        Assert.Equal(money + 500, g.data.money);
+        Assert.Equal(1, new TestGame(dataDir: g.dataDir).data.gameData.achieveQt.Find(q => q.id == 1).getReward);
+    }
+
+    [Fact]
     public void HeroDyingShowsDefeatThatClosesOrReturns()
     {
         var g = Battle();

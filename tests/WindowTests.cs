@@ -190,16 +190,4 @@ public class WindowTests
         game.Run("click unlockPanel/closeBtn", "click mainPanel/equipShopBtn");
         Assert.Contains("nameText: 狙击", game.Show());
     }
-
-    [Fact]
-    public void AchievementPaysAFinishedOneOnce()
-    {
-        data.gameData.achieveQt.Add(new AchievementQuantity { id = 1, step = 1 });
-        data.gameData.achieveQt.Add(new AchievementQuantity { id = 2, step = 2 });
-        game.Run("click mainPanel/achievementBtn", "click achievementPanel/list/1");
-        Assert.Equal(100, data.money);
-        game.Run("click achievementPanel/list/0", "click achievementPanel/list/0");
-        Assert.Equal(600, data.money);
-        Assert.Equal(1, Restart().data.gameData.achieveQt[0].getReward);
-    }
 }
