@@ -1,3 +1,4 @@
+using System.Text;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 
@@ -16,6 +17,25 @@ public static class CreateScene
         manager.tilemap = map.AddComponent<Tilemap>();
         // The palette: ground, obstacle, enemy (art is blank).
         manager.tiles = new TileBase[] { Tile("ground"), Tile("obstacle"), Tile("enemy") };
+    }
+
+    /// <summary>Prints the map loaded into the editor's tilemap for `show`.</summary>
+    public static void PrintMap(StringBuilder sb)
+    {
+        var manager = SingletonMono<CreateGameManager>.GetInstance();
+        if (manager == null || manager.tilemap == null) return;
+        sb.AppendLine("map (legend: # obstacle, e monster, . ground):");
+        for (int y = GridScene.Height - 1; y >= 0; y--)
+        {
+            sb.Append(y.ToString().PadLeft(2)).Append(' ');
+            for (int x = 0; x < GridScene.Width; x++)
+            {
+                int t = System.Array.IndexOf(manager.tiles, manager.tilemap.GetTile(new Vector3Int(x, y, 0)));
+                sb.Append(t < 0 ? ' ' : ".#e"[t]);
+            }
+            sb.AppendLine();
+        }
+        sb.AppendLine("   0123456789012345");
     }
 
     static TileBase Tile(string name)

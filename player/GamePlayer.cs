@@ -112,6 +112,7 @@ public class GamePlayer
             Dump(c is Window w ? w.contentPane : c, sb, "  ");
         }
         GridScene.PrintBoard(sb);
+        CreateScene.PrintMap(sb);
         return sb.ToString();
     }
 
@@ -126,6 +127,7 @@ public class GamePlayer
             if (c is GTextField t) line += ": " + t.text.Replace("\n", " ");
             if (c is GButton b && !string.IsNullOrEmpty(b.title)) line += " [" + b.title + "]";
             if (c is GProgressBar p) line += ": " + Math.Round(p.value, 1) + "/" + p.max;
+            if (c is GLoader ld && !string.IsNullOrEmpty(ld.url)) line += ": " + ld.url;
             if (c is GList l) line += " (selected " + l.selectedIndex + ")";
             if (c is GComponent cc) foreach (var ctrl in cc.Controllers) line += " {" + ctrl.name + "=" + ctrl.selectedIndex + "}";
             if (c.grayed) line += " (grayed)";

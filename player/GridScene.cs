@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// <summary>The battle scene `grid`.</summary>
 public static class GridScene
 {
-    const int Width = 16, Height = 12;
+    public const int Width = 16, Height = 12;
 
     public static void Build()
     {
@@ -137,7 +137,6 @@ public static class GridScene
         gm.doors = new List<GameObject> { door };
         gm.pieces = new[] { hero };
         gm.selected = hero;   // TilemapClick reads it on the first tap, before any piece is tapped
-        gm.cells = new GameObject[0];
     }
 
     static Tile NewTile(string name)

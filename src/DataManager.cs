@@ -122,7 +122,14 @@ public class DataManager : SingletonMono<DataManager>
                 return;
             }else{
                 // In battle (costAp) the tip shows on the battle UI, in the main menu on MainUI.
-                if (costAp) UIManager.instance.showTip("子弹不足", 2f); else SingletonMono<MainUI>.GetInstance().showTip("子弹不足", 2f);
+                if (costAp)
+                {
+                    UIManager.instance.showTip("子弹不足", 2f);
+                }
+                else
+                {
+                    SingletonMono<MainUI>.GetInstance().showTip("子弹不足", 2f);
+                }
             }
         }
     }

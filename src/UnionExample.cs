@@ -6,18 +6,16 @@ using UnityEngine;
 /// </summary>
 public class UnionExample : SingletonMono<UnionExample>, IRewardVideoAdListener
 {
-    public string appId;
-    public string rewardPosId;
     private RewardVideoAd rewardVideoAd;
 
     public void InitSDK()
     {
-        GDTSDKManager.Init(appId);
+        GDTSDKManager.Init(Constants.appid);
     }
 
     public void LoadRewardVideoAd()
     {
-        rewardVideoAd = new RewardVideoAd(rewardPosId);
+        rewardVideoAd = new RewardVideoAd(Constants.rewardVideoPosId);
         rewardVideoAd.SetListener(this);
         rewardVideoAd.LoadAd();
     }

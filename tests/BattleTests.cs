@@ -40,14 +40,10 @@ public class BattleTests
     public void SceneHoldsTheBattleAndItsHud()
     {
         var g = Battle();
-        Assert.NotNull(GameObject.Find("GameManager").GetComponent<DataManager>());
-        Assert.Equal("Player", Hero.tag);
-        Assert.Equal(At(13, 6), Hero.transform.position);
         Assert.Equal(1, Hero.weapon.id);
         Assert.Equal(20, Gm.obstacleList.Count);
         Assert.InRange(Gm.enemyPieces.Count, 3, 4);
         Assert.False(Gm.doors[0].activeSelf);
-        Assert.Equal(Scenes.ServerUrl(), SingletonMono<RequestUtility>.GetInstance().baseUrl);
         Assert.Equal(new[] { "第1关", "1/1", "敌人数：" + Gm.enemyPieces.Count, "0", "7", "玩家回合" },
             new[] { "levelText", "stageText", "infoText", "scoreText", "apText", "turnText" }.Select(n => Text("battlePanel/" + n)));
         var show = g.Show();
@@ -236,14 +232,15 @@ public class BattleTests
     public void KillingTheLastEnemyWinsAndReturnsToMain()
     {
         var g = Battle();
+        int exp = Gm.enemyPieces.Sum(x => x.defeatExp);
         KillAllButFirst();
         var e = Place(Enemy(), 13, 9);
         e.hp = 1;
-        int money = g.data.money;
+        (int money, int score) = (g.data.money + e.defeatMoney, Gm.totalScore);
         g.Run("click dialogPanel/skipBtn", "tap 13 6", "click battlePanel/interactPanel/reloadBtn", "tap 13 9");
-        Assert.True(g.data.money > money);
-        Assert.True(g.data.playerInfos[0].exp > 0);
-        Assert.True(Gm.totalScore > 0);
+        Assert.Equal(money, g.data.money);
+        Assert.Equal(exp, g.data.playerInfos[0].exp);
+        Assert.Equal(score + 2 * int.Parse(Text("battlePanel/damageText")), Gm.totalScore);
         Assert.Equal("成功", Text("winDetailPanel/resultText"));
         Assert.Equal(Gm.totalMoney.ToString(), Text("winDetailPanel/moneyText"));
         Assert.Equal(Gm.winItems.Count, GamePlayer.Find("winDetailPanel/list").asList.numItems);

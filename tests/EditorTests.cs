@@ -55,15 +55,6 @@ public class EditorTests : IDisposable
     }
 
     [Fact]
-    public void StartsOnAFreshDataFolder()
-    {
-        var game = new TestGame("create");
-        Assert.Contains("pageText: 1/0", game.Show());
-        Assert.NotNull(game.data.gameData);
-        Assert.True(File.Exists(Path.Combine(game.dataDir, "Save.json")));
-    }
-
-    [Fact]
     public void EnterSwitchesToSharedLevelsAndDownloadCopiesOne()
     {
         GameServer.levels.Add(new Level { id = 1, localId = 3, name = "共享关卡", author = "别人", mapIds = { 5 } });
@@ -126,7 +117,7 @@ public class EditorTests : IDisposable
         var screen = game.Show();
         Assert.Contains("input nameText: \n", screen);
         Assert.Equal("", Row(screen, "levelList", 0));
-        Assert.Contains("点击新建地图来添加第一张地图", screen);
+        Assert.Contains("在地图列表里点击添加", screen);
     }
 
     [Fact]

@@ -104,7 +104,7 @@ public class WindowTests
         Assert.Equal(0, data.getInventoryQuantity(47));
 
         game.Run("click giftPanel/n36/2");
-        Assert.Contains("/", Line("text pointText"));
+        Assert.Equal("0/3", GamePlayer.Find("giftPanel/n1/pointText").text);   // 铁骨, the melee tab's first
         Assert.Equal(4, data.gifts.Find(g => g.id == (int)GamePlayer.Find("giftPanel/n1").data).gunType);
     }
 

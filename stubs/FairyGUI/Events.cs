@@ -11,8 +11,6 @@ namespace FairyGUI
     {
         public object sender { get; internal set; }
         public object data;
-        internal bool stopped;
-        public void StopPropagation() => stopped = true;
     }
 
     public class EventListener

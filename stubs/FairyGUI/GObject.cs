@@ -52,7 +52,7 @@ namespace FairyGUI
         void Bubble(Func<GObject, EventListener> which)
         {
             var context = new EventContext();
-            for (GObject o = this; o != null && !context.stopped; o = o.parent)
+            for (GObject o = this; o != null; o = o.parent)
                 which(o)?.Invoke(context);
         }
     }
@@ -96,8 +96,6 @@ namespace FairyGUI
         internal int typed;
         public Color color = Color.black;
         public override string text { get => _text; set => _text = value ?? ""; }
-        // What shows now: while a TypingEffect runs, only the characters printed so far.
-        public string shownText => typing == null ? _text : _text.Substring(0, Math.Min(typed, _text.Length));
     }
 
     public class GTextInput : GTextField { }

@@ -46,8 +46,6 @@ namespace FairyGUI
     public class GRoot : GComponent
     {
         public static GRoot inst { get; } = new GRoot { width = 1280, height = 720 };
-        // The shown windows, in show order (the front one last).
-        public IEnumerable<Window> windows { get { foreach (var c in _children) if (c is Window w) yield return w; } }
     }
 
     public class Stage

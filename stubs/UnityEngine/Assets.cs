@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources reading files beside the build, TextAsset, and blank art and audio (Sprite, AudioClip, AudioSource, renderers, Material).
+// Stand-in for the Unity engine (UnityEngine): Resources reading files beside the build, TextAsset, and blank art and audio (Sprite, AudioSource, renderers, Material).
 using System;
 using System.IO;
 using System.Linq;
@@ -13,7 +13,6 @@ namespace UnityEngine
     }
 
     public class Sprite : Object { }
-    public class AudioClip : Object { }
 
     public static class Resources
     {

@@ -7,11 +7,10 @@ namespace UnityEngine
 
     public static class Input
     {
-        static bool pressQueued, releaseNext, down, up, held;
+        static bool pressQueued, releaseNext, down, up;
         public static Vector3 mousePosition { get; private set; }
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
-        public static bool GetMouseButton(int button) => button == 0 && held;
         // The player has no keyboard commands, so no key is ever down.
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
@@ -20,10 +19,10 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             up = false; down = false;
-            if (pressQueued) { pressQueued = false; down = held = true; releaseNext = true; }
-            else if (releaseNext) { releaseNext = false; held = false; up = true; }
+            if (pressQueued) { pressQueued = false; down = true; releaseNext = true; }
+            else if (releaseNext) { releaseNext = false; up = true; }
         }
-        internal static void Reset() { pressQueued = releaseNext = down = up = held = false; mousePosition = Vector3.zero; }
+        internal static void Reset() { pressQueued = releaseNext = down = up = false; mousePosition = Vector3.zero; }
     }
 
     public static class Screen

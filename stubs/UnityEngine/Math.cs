@@ -164,8 +164,6 @@ namespace UnityEngine
     {
         public Vector3Int position, size;
         public BoundsInt(Vector3Int position, Vector3Int size) { this.position = position; this.size = size; }
-        public Vector3Int min => position;
-        public Vector3Int max => position + size;
         public int xMin => position.x;
         public override string ToString() => $"Position: {position}, Size: {size}";
     }

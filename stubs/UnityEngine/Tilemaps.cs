@@ -51,6 +51,5 @@ namespace UnityEngine.Tilemaps
             var p = world - transform.position;
             return new Vector3Int(Mathf.FloorToInt(p.x), Mathf.FloorToInt(p.y), 0);
         }
-        public Vector3 CellToWorld(Vector3Int cell) => transform.position + new Vector3(cell.x, cell.y, cell.z);
     }
 }
