@@ -806,14 +806,15 @@ public class Piece : MonoBehaviour
                 {
                     UIManager.instance.gameEndPanel.Show();
                     SingletonMono<SoundManager>.GetInstance().failSound.Play();
-                    DataManager.GetInstance().playerInfos[0].hp = hp;
-                    UIManager.instance.gameEndPanel.gameEndText.text = "失败";
-                    // Each battle fought uses up one battle of the double-exp scroll.
+                    // Each battle fought uses up one battle of the double-exp scroll. It is saved
+                    // before the hero's hp at death is set, so the save keeps the hp from before.
                     if (DataManager.GetInstance().extraExpTurn > 0)
                     {
                         DataManager.GetInstance().extraExpTurn--;
                         DataManager.GetInstance().saveGame();
                     }
+                    DataManager.GetInstance().playerInfos[0].hp = hp;
+                    UIManager.instance.gameEndPanel.gameEndText.text = "失败";
                 }
             }
 
@@ -959,9 +960,15 @@ public class Piece : MonoBehaviour
 
     public void addExp(int value)
     {
-        if (DataManager.GetInstance().addExp(value, true))
+        var levelUp = DataManager.GetInstance().addExp(value, true);
+        var info = DataManager.GetInstance().playerInfos[0];
+        level = info.level;
+        exp = info.exp;
+        maxExp = info.maxExp;
+        updateExpbar();
+        if (levelUp)
         {
-            UIManager.instance.levelText.text = level.ToString();
+            UIManager.instance.playerLevelText.text = level.ToString();
         }
     }
 

@@ -217,8 +217,14 @@ public class BattleTests
         shooter.atk = 4;
         var walker = Place(Enemy(1), 6, 6);   // 7 away: chases, but its 5 AP cannot reach striking range
         (walker.atk, walker.attackRange, walker.maxApPoint) = (0, 1, 5);
+        var victim = Place(Enemy(2), 12, 6);
+        (victim.hp, victim.defeatExp, g.data.playerInfos[0].exp) = (1, 5, 38);
         int hp = Hero.hp;
-        g.Run("click dialogPanel/skipBtn", "click battlePanel/endBtn");
+        g.Run("click dialogPanel/skipBtn", "tap 13 6", "click battlePanel/interactPanel/reloadBtn", "tap 12 6", "wait 1");
+        var bar = GamePlayer.Find("battlePanel/playerExpBar").asProgress;
+        (string stage, string level, double exp, double max) Hud() => (Text("battlePanel/levelText"), Text("battlePanel/playerLevelText"), bar.value, bar.max);
+        Assert.Equal(("第1关", "2", 3d, 48d), Hud());   // 38 + 5 over the 40 needed levels up
+        g.Run("click battlePanel/endBtn");
         Assert.Equal("电脑行动中...", Text("battlePanel/turnText"));
         Assert.True(GamePlayer.Find("battlePanel/endBtn").grayed);
         g.Run("wait 20");
@@ -226,6 +232,7 @@ public class BattleTests
         Assert.Equal(At(11, 6), walker.transform.position);   // the reachable cell nearest the hero
         Assert.Equal("玩家回合", Text("battlePanel/turnText"));
         Assert.Equal(7, Hero.apPoint);
+        Assert.Equal(("第1关", "2", 3d, 48d), Hud());
     }
 
     [Fact]
@@ -274,11 +281,15 @@ public class BattleTests
     {
         var g = Battle();
         Place(Enemy(), 13, 7).atk = 999;
+        g.data.extraExpTurn = 3;
+        int hp = g.data.playerInfos[0].hp;
         g.Run("click dialogPanel/skipBtn", "click battlePanel/endBtn", "wait 20");
         Assert.Empty(Gm.playerPiecs);
         Assert.Equal("失败", Text("gameEndPanel/resultText"));
         g.Run("click gameEndPanel/closeBtn");
         Assert.Null(GamePlayer.Find("gameEndPanel"));
+        var saved = new TestGame(dataDir: g.dataDir).data;   // the double-exp scroll counts the lost battle
+        Assert.Equal((2, hp), (saved.extraExpTurn, saved.playerInfos[0].hp));
 
         g = Battle();
         Hero.changeHp(-9999);
