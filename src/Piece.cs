@@ -1118,6 +1118,7 @@ public class Piece : MonoBehaviour
                     pieceInstance.transform.DOPunchPosition(target.transform.position
                         - pieceInstance.transform.position, 0.5f, 1, 1).OnComplete(() =>
                     {
+                        if (target == null) return;   // the target died while this blow was in the air
                         SingletonMono<SoundManager>.GetInstance().playSound("hit");
                         target.changeHp(-pieceInstance.atk);
                     });

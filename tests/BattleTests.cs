@@ -280,12 +280,17 @@ public class BattleTests
     public void HeroDyingShowsDefeatThatClosesOrReturns()
     {
         var g = Battle();
-        Place(Enemy(), 13, 7).atk = 999;
+        // The first monster to act (the list runs backwards) kills the 32 hp hero with its third
+        // swing while the next one's first swing is still in the air.
+        int last = Gm.enemyPieces.Count - 1;
+        foreach (var (e, x, y) in new[] { (Enemy(last), 13, 7), (Enemy(last - 1), 12, 6) })
+            (Place(e, x, y).atk, e.attackRange, e.maxApPoint) = (11, 1, 10);
         g.data.extraExpTurn = 3;
         int hp = g.data.playerInfos[0].hp;
         g.Run("click dialogPanel/skipBtn", "click battlePanel/endBtn", "wait 20");
         Assert.Empty(Gm.playerPiecs);
         Assert.Equal("失败", Text("gameEndPanel/resultText"));
+        Assert.DoesNotContain("Exception", g.log.ToString());
         g.Run("click gameEndPanel/closeBtn");
         Assert.Null(GamePlayer.Find("gameEndPanel"));
         var saved = new TestGame(dataDir: g.dataDir).data;   // the double-exp scroll counts the lost battle
