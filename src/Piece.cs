@@ -1118,7 +1118,7 @@ public class Piece : MonoBehaviour
                     pieceInstance.transform.DOPunchPosition(target.transform.position
                         - pieceInstance.transform.position, 0.5f, 1, 1).OnComplete(() =>
                     {
-                        if (target == null) return;   // the target died while this blow was in the air
+                        if (target == null || target.hp <= 0) return;   // the target died before this blow landed
                         SingletonMono<SoundManager>.GetInstance().playSound("hit");
                         target.changeHp(-pieceInstance.atk);
                     });

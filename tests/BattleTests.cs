@@ -440,6 +440,22 @@ public class BattleTests
     }
 
     [Fact]
+    public void BlowsLandingInTheFrameTheHeroDiesRunHisDeathOnce()
+    {
+        var g = Battle();
+        g.Run("click dialogPanel/skipBtn");
+        (Hero.hp, g.data.extraExpTurn, Gm.attackTarget) = (5, 3, Hero.gameObject);
+        foreach (var (e, x, y) in new[] { (Enemy(0), 13, 7), (Enemy(1), 12, 6) })
+        {
+            (Place(e, x, y).atk, e.attackRange, e.apPoint) = (11, 1, 10);
+            Gm.StartCoroutine(e.doAttack(1, e.gameObject));   // as enemyAttack starts them
+        }
+        g.Run("wait 5");
+        Assert.DoesNotContain("Exception", g.log.ToString());
+        Assert.Equal(2, new TestGame(dataDir: g.dataDir).data.extraExpTurn);
+    }
+
+    [Fact]
     public void CritDoublesAndPushMovesOrThrowsOffTheBoard()
     {
         var g = Battle();
