@@ -37,12 +37,11 @@ internal class ATCallbackListener : ATRewardedVideoListener
     public void onRewardedVideoAdPlayClosed(string placementId, bool isReward, ATCallbackInfo callbackInfo) {
         if (isReward) {
             Debug.Log ("reward");
-            
+            SingletonMono<DataManager>.GetInstance().money += 10000;
+            SingletonMono<DataManager>.GetInstance().saveGame();
+            SingletonMono<MainUI>.GetInstance().showTip("获得1万金币",2);
+            SingletonMono<MainUI>.GetInstance().refreshUI();
         }
-        SingletonMono<DataManager>.GetInstance().money += 10000;
-        SingletonMono<DataManager>.GetInstance().saveGame();
-        SingletonMono<MainUI>.GetInstance().showTip("获得1万金币",2);
-        SingletonMono<MainUI>.GetInstance().refreshUI();
 
         Debug.Log ("Developer onRewardedVideoAdPlayClosed------isReward:" + isReward.ToString() );
 

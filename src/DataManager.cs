@@ -225,6 +225,10 @@ public class DataManager : SingletonMono<DataManager>
     public void initData()
     {
         inventoryQuantities.Clear();
+        foreach (var qt in giftQuantities)
+        {
+            qt.num = 0;
+        }
         unlockLevel = 1;
         money  = 100;
         addItem();

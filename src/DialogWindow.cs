@@ -101,11 +101,11 @@ public class DialogWindow : Window
             // Lines marked "right" place the panel at the horizontal centre, others at x = 50.
             if (c.pos == "right")
             {
-                this.contentPane.SetXY(GRoot.inst.width / 2, GRoot.inst.height / 2 - contentPane.width / 2, true);
+                this.contentPane.SetXY(GRoot.inst.width / 2, GRoot.inst.height / 2 - contentPane.height / 2, true);
             }
             else
             {
-                this.contentPane.SetXY(50, GRoot.inst.height / 2 - contentPane.width / 2, true);
+                this.contentPane.SetXY(50, GRoot.inst.height / 2 - contentPane.height / 2, true);
             }
 
             nameText.text = c.peopleName;

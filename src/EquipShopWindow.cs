@@ -27,7 +27,7 @@ public class EquipShopWindow : Window
     private List<InventoryItem> showBagList = new List<InventoryItem>();
     private List<InventoryQuantity> qts = new List<InventoryQuantity>(); 
     string[] levelMap = { "普通", "绿装", "紫装", "橙装" };
-    Color[] colorMap = { Color.black, Color.green, new Color(128, 0, 128), new Color(255, 165, 0) };
+    Color[] colorMap = { Color.black, Color.green, new Color(128f / 255f, 0f, 128f / 255f), new Color(1f, 165f / 255f, 0f) };
     protected override void OnInit()
     {
         typeMap = new Dictionary<int, string>();
@@ -89,10 +89,9 @@ public class EquipShopWindow : Window
     private void switchShowType()
     {
         initDesc();
-        // showType is taken from save.unlockWeaponId at the tab index, so tab order must match
-        // that list's order; unlockIds (deduplicated) drives the tab count, so a duplicate id in
-        // the save shifts tabs against this lookup.
-        showType = SingletonMono<DataManager>.GetInstance().save.unlockWeaponId[typeController.selectedIndex];
+        // showType is taken from unlockIds (deduplicated) at the tab index, the list that drives
+        // the tabs.
+        showType = unlockIds[typeController.selectedIndex];
         List<int> existIds = new List<int>();
         foreach (InventoryQuantity inventoryQuantity in SingletonMono<DataManager>.GetInstance().inventoryQuantities)
         {
@@ -225,6 +224,7 @@ public class EquipShopWindow : Window
 
     void initDesc()
     {
+        selectItemId = 0;
         this.descText.text = "";
         this.priceText.text = "";
         this.typeText.text = "";

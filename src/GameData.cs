@@ -13,7 +13,7 @@ public class GameData
     public List<PlayerInfo> persons;
     public int money;
     public  List<GiftQuantity> giftQuantities = new List<GiftQuantity>();
-    public List<InventoryQuantity> inventoryQuantities;
+    public List<InventoryQuantity> inventoryQuantities = new List<InventoryQuantity>();
     /// <summary>
     /// A new save starts with level 1 unlocked; waterCount and foodCount start at 2.
     /// </summary>
@@ -86,7 +86,6 @@ public class GameData
         InventoryQuantity invenQty = new InventoryQuantity();
         invenQty.id = id;
         invenQty.num = num;
-        // inventoryQuantities has no initializer here, unlike the other lists.
         inventoryQuantities.Add(invenQty);
     }
     public string ToJson()

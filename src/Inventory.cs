@@ -17,9 +17,9 @@ public class Inventory
     public List<Buff> buffs;
     public List<EnemyInfo> enemies;
     public List<Achievement> achievements;
-    public static Conversation PaseJson(string jsonString)
+    public static Inventory PaseJson(string jsonString)
     {
-        return JsonUtility.FromJson<Conversation>(jsonString);
+        return JsonUtility.FromJson<Inventory>(jsonString);
     }
     public string ToJson()
     {

@@ -325,10 +325,10 @@ public class InventoryWindow : Window
                 {
                     // typeId 4 or lower marks a weapon: choosing it makes it the battle weapon and
                     // saves at once.
-                    if (item.typeId <= 4)
+                    if (info.typeId <= 4)
                     {
                         SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponId = selectEquipId;
-                        SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponType = item.typeId;
+                        SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponType = info.typeId;
                         SingletonMono<MainUI>.GetInstance().setStatus();
                         SingletonMono<DataManager>.GetInstance().saveGame();
                     }
@@ -336,8 +336,8 @@ public class InventoryWindow : Window
                     // shows a value.
                     bulletCountText.text = "无";
                     refreshText();
-                    var enhanceValue = SingletonMono<DataManager>.GetInstance().calculateEnhanceValue(item, 4);
-                    equipDescText.text = info.desc.Replace("{0}", item.value.ToString()) + "(+" + enhanceValue + ")";
+                    var enhanceValue = SingletonMono<DataManager>.GetInstance().calculateEnhanceValue(info, 4);
+                    equipDescText.text = info.desc.Replace("{0}", info.value.ToString()) + "(+" + enhanceValue + ")";
 
                 }
             });

@@ -227,6 +227,7 @@ public class ItemShopWindow : Window
     }
     void initDesc()
     {
+        selectItemId = 0;
         descText.text = "";
         priceText.text = "";
         typeText.text = "";

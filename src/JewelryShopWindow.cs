@@ -132,6 +132,7 @@ public class JewelryShopWindow : ShopWindowBase
             SingletonMono<MainUI>.GetInstance().showTip("购买成功", 2);
             moneyText.text = SingletonMono<DataManager>.GetInstance().money.ToString();
             SingletonMono<DataManager>.GetInstance().addInventoryQuantity(selectItemId, 1);
+            selectItemId = 0;
 
             // Rebuilds both panels so the bought item moves from the shop list to the bag.
             refreshIds();
@@ -209,6 +210,7 @@ public class JewelryShopWindow : ShopWindowBase
         btn.GetChild("nameText").text = "";
         btn.GetChild("numText").text = "";
         btn.GetChild("border").asLoader.url = "";
+        btn.GetChild("icon").asLoader.url = "";
         if (index < qts.Count)
         {
             var qt = qts[index];

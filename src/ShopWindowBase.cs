@@ -14,6 +14,6 @@ public class ShopWindowBase : Window
     protected void init()
     {
         levelMap = new string[] { "普通", "绿装", "紫装", "橙装" };
-        colorMap = new Color[] { Color.black, Color.green, new Color(128, 0, 128), new Color(255, 165, 0) };
+        colorMap = new Color[] { Color.black, Color.green, new Color(128f / 255f, 0f, 128f / 255f), new Color(1f, 165f / 255f, 0f) };
     }
 }

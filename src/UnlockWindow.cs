@@ -90,6 +90,8 @@ public class UnlockWindow : Window
             {
                 DataManager.GetInstance().save.unlockWeaponId.Add(selectItemId);
             }
+            // The weapon is unlocked now, so the buy button hides as selectItem hides it.
+            buyBtn.visible = false;
 
             MainUI.GetInstance().showTip("购买成功", 2f);
             // Refresh runs before saving so both lists show the new unlock even if the save is

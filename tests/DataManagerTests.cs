@@ -60,6 +60,15 @@ public class DataManagerTests
     }
 
     [Fact]
+    public void NewGameOverASaveKeepsOnlyTheFirstGift()
+    {
+        dm.addGiftQuantity(1, 3);
+        dm.addGiftQuantity(7, 2);
+        dm.initData();
+        Assert.Equal((1, 0), (dm.giftQuantities.Find(q => q.id == 1).num, dm.giftQuantities.Find(q => q.id == 7).num));
+    }
+
+    [Fact]
     public void EquipPutsItemInItsSlotAndReturnsTheOldOne()
     {
         dm.playerInfos.Add(new PlayerInfo());

@@ -35,6 +35,9 @@ public class StartTests
         Assert.Contains("获得1万金币", game.Show());
         game.Run("wait 2.5");
         Assert.Contains("tipText (hidden)", game.Show());
+        var listener = (AnyThinkAds.Api.ATRewardedVideoListener)System.Activator.CreateInstance(typeof(MainUI).Assembly.GetType("ATCallbackListener"));
+        listener.onRewardedVideoAdPlayClosed("", false, null);   // closed before the end: no reward
+        Assert.Equal(10100, game.data.money);
 
         var again = new TestGame(dataDir: game.dataDir);
         Assert.Contains("金钱：10100", again.Show());

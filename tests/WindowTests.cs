@@ -111,6 +111,7 @@ public class WindowTests
     [Fact]
     public void EquipShopSellsUnownedWeaponsForMoney()
     {
+        data.save.unlockWeaponId.Insert(0, 1);   // a repeated id in the save makes no tab of its own
         game.Run("click mainPanel/equipShopBtn", "click shopPanel/shopList/0", "click shopPanel/buyBtn");
         Assert.Contains("金钱不足", game.Show());
         var id = (int)GamePlayer.Find("shopPanel/shopList/0").data;
@@ -120,6 +121,8 @@ public class WindowTests
         game.Run("click shopPanel/buyBtn");
         Assert.Equal(5000 - item.price, data.money);
         Assert.Equal(1, data.getInventoryQuantity(id));
+        game.Run("click shopPanel/buyBtn");
+        Assert.Equal((5000 - item.price, 1), (data.money, data.getInventoryQuantity(id)));
         Assert.NotEqual(id, (int)GamePlayer.Find("shopPanel/shopList/0").data);
         game.Run("click shopPanel/typeList/1", "click shopPanel/shopList/0");
         Assert.Equal(4, data.inventoryInfos.Find(i => i.id == (int)GamePlayer.Find("shopPanel/shopList/0").data).typeId);
@@ -144,7 +147,9 @@ public class WindowTests
         Assert.Contains("等级：2", game.Show());
         game.Run("click itemShopPanel/shopList/" + Row(49), "click itemShopPanel/quantityList/0", "click itemShopPanel/buyBtn");
         Assert.Equal(3, data.extraExpTurn);
-        game.Run("click itemShopPanel/typeList/1", "click itemShopPanel/shopList/0", "click itemShopPanel/quantityList/1", "click itemShopPanel/buyBtn");
+        game.Run("click itemShopPanel/typeList/1", "click itemShopPanel/buyBtn");
+        Assert.Equal(3, data.extraExpTurn);
+        game.Run("click itemShopPanel/shopList/0", "click itemShopPanel/quantityList/1", "click itemShopPanel/buyBtn");
         Assert.Equal(25, data.getInventoryQuantity(12));
         data.money = 0;
         game.Run("click itemShopPanel/buyBtn");
@@ -159,6 +164,8 @@ public class WindowTests
         var id = data.inventoryQuantities.Last().id;
         Assert.Equal(5, data.inventoryInfos.Find(i => i.id == id).typeId);
         Assert.Contains("购买成功", game.Show());
+        game.Run("click shopPanel/buyBtn");
+        Assert.Equal(1, data.getInventoryQuantity(id));
         game.Run("click shopPanel/typeList/1", "click shopPanel/shopList/0", "click shopPanel/buyBtn");
         Assert.Equal(6, data.inventoryInfos.Find(i => i.id == data.inventoryQuantities.Last().id).typeId);
     }
@@ -185,6 +192,9 @@ public class WindowTests
         game.Run("click unlockPanel/buyBtn");
         Assert.Equal(new[] { 1, 4, 2 }, data.save.unlockWeaponId);
         Assert.Equal(0, data.gameData.weaponMoney);
+        data.gameData.weaponMoney = 1;
+        game.Run("click unlockPanel/buyBtn");
+        Assert.Equal(1, data.gameData.weaponMoney);
         game.Run("click unlockPanel/notlist/0", "click unlockPanel/buyBtn");
         Assert.Contains("该武器还在开发中", game.Show());
         game.Run("click unlockPanel/closeBtn", "click mainPanel/equipShopBtn");
