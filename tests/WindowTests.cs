@@ -37,7 +37,9 @@ public class WindowTests
         Assert.DoesNotContain("== dialogPanel ==", game.Show());
         Assert.Equal((1, 0), (data.gameData.skipInventoryTutorial, data.gameData.skipGiftTutorial));
 
-        game.Run("click inventoryPanel/unequipBtn", "click inventoryPanel/list/1");
+        game.Run("click inventoryPanel/unequipBtn");
+        Assert.Equal(1, hero.weaponId);   // no slot chosen yet: nothing is taken off
+        game.Run("click inventoryPanel/list/1");
         Assert.Contains("制式突击步枪", Line("text nameText"));
         Assert.Contains("攻击力+8", Line("text descText"));
         game.Run("click inventoryPanel/equipBtn");
@@ -147,9 +149,12 @@ public class WindowTests
         Assert.Contains("等级：2", game.Show());
         game.Run("click itemShopPanel/shopList/" + Row(49), "click itemShopPanel/quantityList/0", "click itemShopPanel/buyBtn");
         Assert.Equal(3, data.extraExpTurn);
+        data.money = 1000;
+        game.Run("click itemShopPanel/quantityList/1", "click itemShopPanel/buyBtn");
+        Assert.Equal(33, data.extraExpTurn);
         game.Run("click itemShopPanel/typeList/1", "click itemShopPanel/buyBtn");
-        Assert.Equal(3, data.extraExpTurn);
-        game.Run("click itemShopPanel/shopList/0", "click itemShopPanel/quantityList/1", "click itemShopPanel/buyBtn");
+        Assert.Equal(33, data.extraExpTurn);
+        game.Run("click itemShopPanel/shopList/0", "click itemShopPanel/buyBtn");
         Assert.Equal(25, data.getInventoryQuantity(12));
         data.money = 0;
         game.Run("click itemShopPanel/buyBtn");
