@@ -25,9 +25,9 @@ public class Ground
 
 
 
-    public static Conversation PaseJson(string jsonString)
+    public static Ground PaseJson(string jsonString)
     {
-        return JsonUtility.FromJson<Conversation>(jsonString);
+        return JsonUtility.FromJson<Ground>(jsonString);
     }
     public string ToJson()
     {

@@ -96,12 +96,13 @@ public class LevelListWindow : Window
     }
 
     /// <summary>
-    /// Switches between own and shared levels and reloads. The title and button text follow the new
-    /// mode.
+    /// Switches between own and shared levels and reloads from the first page. The title and button
+    /// text follow the new mode.
     /// </summary>
     private void showMyLevel()
     {
         isMine = !isMine;
+        page = 1;
         requestData();
         titleText.text = isMine ? "我的关卡列表" : "玩家关卡列表";
         btnText.text = isMine ? "玩家关卡" : "我的关卡";

@@ -125,6 +125,7 @@ public class MapListWindow : Window
     void switchMap()
     {
         isMine = !isMine;
+        page = 1;
 
         requestData();
 
@@ -419,7 +420,7 @@ public class MapListWindow : Window
                     mapItems.Add(item);
                 }
 
-                LevelDetailItem levelDetail = result.data.Find(x => x.id == levelId);
+                TotalLevelDetailItem levelDetail = CreateGameManager.GetInstance().levelData.levels.Find(x => x.localId == localLevelId);
                 if (levelDetail != null)
                 {
                     nameText.text = levelDetail.name;
@@ -427,6 +428,8 @@ public class MapListWindow : Window
 
                 // Set inside the callback, so the list changes only when the response arrives.
                 itemList.numItems = mapItems.Count;
+                // The reply has no page count: a full page lets the next one be asked for.
+                totalPage = mapItems.Count < PageSize ? page : page + 1;
                 pageText.text = page.ToString() + "/" + totalPage.ToString();
             });
         }

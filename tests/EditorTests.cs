@@ -72,6 +72,12 @@ public class EditorTests : IDisposable
         Assert.Contains("nameText: 共享关卡", Row(screen, "list", 0));
         var copy = Saved(game).levels.Last();
         Assert.Equal((0, 14, "5"), (copy.id, copy.localId, string.Join(",", copy.mapIds)));
+
+        // Switching from own page 2 opens the shared levels on page 1.
+        game.Run("click levelListPanel/nextPageBtn", "click levelListPanel/enterBtn");
+        screen = game.Show();
+        Assert.Contains("pageText: 1/1", screen);
+        Assert.Contains("nameText: 共享关卡", Row(screen, "list", 0));
     }
 
     [Fact]
@@ -134,6 +140,14 @@ public class EditorTests : IDisposable
         Assert.Contains("nameText: 地图3", Row(screen, "list", 0));
         game.Run("click mapListPanel/switchMapBtn");
         Assert.Contains("nameText: 地图7", Row(game.Show(), "list", 0));
+
+        // Switching from own page 2 starts on page 1; a full page of the server's maps lets the next one be asked for.
+        for (int i = 2; i <= 11; i++) GameServer.maps.Add(new Map { id = i, localId = i, name = "共享地图" });
+        game.Run("click mapListPanel/paginator/nextPageBtn", "click mapListPanel/switchMapBtn");
+        Assert.Contains("pageText: 1/2", game.Show());
+        game.Run("click mapListPanel/paginator/nextPageBtn", "click mapListPanel/paginator/nextPageBtn");
+        Assert.Contains("pageText: 3/3", game.Show());
+        Assert.Contains("maplist: id 0 page 3, 1 maps", server.Lines);
     }
 
     [Fact]
