@@ -347,6 +347,9 @@ public class Piece : MonoBehaviour
                     return;
                 }
 
+                // AP is taken at the click, so a second click before the blow lands is checked
+                // against what is left.
+                attacker.apPoint -= attacker.weapon.apCost;
                 var attackerTransform = GameManager.selected.transform;
                 attackerTransform
                     .DOPunchPosition(GameManager.beingAttacked.transform.position -
@@ -377,9 +380,6 @@ public class Piece : MonoBehaviour
                         var uiLocalPos = new Vector2(viewPortPos.x, Screen.height - viewPortPos.y);
                         UIManager.instance.damageText.SetXY(uiLocalPos.x + Xoffset, uiLocalPos.y - Yoffset);
                         UIManager.instance.blinkDamage(damageText);
-                        // AP is taken only in the tween callback, about 0.5 s after the click. The
-                        // check above runs earlier.
-                        attacker.apPoint -= attacker.weapon.apCost;
                         if (attacker.pushDistance > 0)
                         {
                             // The target is moved by the full attacker-to-target offset, one tile

@@ -147,6 +147,9 @@ public class BattleTests
         g.Run("tap 13 7");
         Assert.Equal(100 - Hero.atk, e.hp);
         Assert.Equal(5, Hero.apPoint);
+        for (int i = 0; i < 3; i++) Engine.Tap(At(13, 7));   // three clicks within a blow's half second
+        g.Run("wait 1");
+        Assert.Equal((100 - 3 * Hero.atk, 1, "ap不足"), (e.hp, Hero.apPoint, Text("battlePanel/tipText")));
     }
 
     [Fact]
