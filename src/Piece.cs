@@ -710,8 +710,8 @@ public class Piece : MonoBehaviour
 
     public void SetStandCell(bool stand)
     {
-        // Only a true argument does anything. Each call appends a new entry, and false leaves
-        // containPlayerPos unchanged.
+        // The piece's old entry is removed first, and a true argument records its current cell.
+        SingletonMono<GameManager>.GetInstance().containPlayerPos.RemoveAll(x => x.piece == gameObject);
         if (stand)
         {
             Pos pos = new Pos();

@@ -66,6 +66,7 @@ public class BattleTests
         Assert.Equal(At(13, 6), Hero.transform.position);
         g.Run("tap 13 10");
         Assert.Equal(At(13, 10), Hero.transform.position);
+        Assert.Equal(new[] { (13, 10) }, Gm.containPlayerPos.Where(p => p.piece == Hero.gameObject).Select(p => (p.x, p.y)));
         Assert.Equal("3", Text("battlePanel/apText"));
         Assert.Equal('x', Cell(g, 13, 8));   // the attack range follows a move
         Assert.Equal("攻击", Text("battlePanel/moveStateText"));
