@@ -280,9 +280,9 @@ public class Piece : MonoBehaviour
         hp = hp > maxHp ? maxHp : hp;
         maxExp = DataManager.GetInstance().calculateMaxExp(info.level);
         isNew = false;
-        // This adds to the current moveRange, so each call applies it again. With dex 7, ceil(1.4)
-        // - 1 adds 1. With dex 0 it subtracts 1. With dex 5 there is no change.
-        moveRange += (int) Mathf.Ceil(dex * 0.2f) - 1;
+        // This sets moveRange from the base of 3, so a second call gives the same. With dex 7,
+        // ceil(1.4) - 1 adds 1. With dex 0 it subtracts 1. With dex 5 there is no change.
+        moveRange = 3 + (int) Mathf.Ceil(dex * 0.2f) - 1;
         updateUI();
     }
 

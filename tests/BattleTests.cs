@@ -424,6 +424,17 @@ public class BattleTests
     }
 
     [Fact]
+    public void StatsAppliedAgainDoNotStack()
+    {
+        var g = Battle();
+        var info = g.data.playerInfos[0];
+        info.dex = 7;   // adds 1 to the base move range of 3
+        Hero.applyStat(false, info);
+        Hero.applyStat(false, info);
+        Assert.Equal(4, Hero.moveRange);
+    }
+
+    [Fact]
     public void EnemiesTargetTheHeroInRangeAndChaseWithinSeven()
     {
         var g = Battle();
