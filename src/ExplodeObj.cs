@@ -2,9 +2,10 @@ using UnityEngine;
 
 public class ExplodeObj : MonoBehaviour
 {
-    void Start()
+    void OnEnable()
     {
-        // Returns the object to the pool one second after it first starts.
+        // Returns the object to the pool one second after each time it is enabled, so a reused
+        // explosion goes back again.
         Invoke("recycle", 1f);
     }
 

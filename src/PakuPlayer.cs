@@ -15,17 +15,17 @@ public class PakuPlayer : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (Input.GetKey(KeyCode.UpArrow))
+        if (Input.GetKeyDown(KeyCode.UpArrow))
         {
-            // Each frame the key is held adds another blendable tween, and they sum with each
-            // other.
+            // Each press adds one blendable tween, whatever the frame rate; tweens of quick
+            // presses sum with each other.
             transform.DOBlendableMoveBy(Vector3.left * 0.1f, 0.3f);
         }
-        if (Input.GetKey(KeyCode.LeftArrow))
+        if (Input.GetKeyDown(KeyCode.LeftArrow))
         {
             transform.DOBlendableMoveBy(-Vector3.forward * 0.1f, 0.3f);
         }
-        if (Input.GetKey(KeyCode.RightArrow))
+        if (Input.GetKeyDown(KeyCode.RightArrow))
         {
             transform.DOBlendableMoveBy(Vector3.forward * 0.1f, 0.3f);
         }
