@@ -21,7 +21,7 @@ public class BattleInvenWindow : Window
     int selectItemId, selectEquipId, selectEquipIndex;
     GTextField equipDescText;
     string[] levelMap = new string[] { "普通", "绿装", "紫装", "橙装" };
-    Color[] colorMap = new Color[] { Color.black, Color.green, new Color(128, 0, 128, 1), new Color(255, 165, 0, 1) };
+    Color[] colorMap = new Color[] { Color.black, Color.green, new Color(128f / 255f, 0f, 128f / 255f, 1f), new Color(1f, 165f / 255f, 0f, 1f) };
 
     GTextField currentWeaponText;
     Controller selectIndex;

@@ -111,10 +111,10 @@ public class DataManager : SingletonMono<DataManager>
                 {
                     SingletonMono<DataManager>.GetInstance().weaponBulletCount[item.id] = afterLoadNum;
                 }
-                if (costAp && item.type == "weapon")
+                if (costAp && item.type == "weapon" && afterLoadNum > 0)
                 {
                     // Reloading during combat costs 2 AP from the first player piece, charged only
-                    // when some ammo was actually found.
+                    // when some rounds were actually loaded.
                     GameManager.instance.playerPiecs[0].apPoint -= 2;
                     GameManager.instance.playerPiecs[0].updateUI();
                 }

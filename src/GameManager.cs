@@ -1300,7 +1300,11 @@ public class GameManager : SingletonMono<GameManager>
             Debug.Log("获得装备" + ranItem.name + "-" + foundQuantity.num);
             SingletonMono<DataManager>.GetInstance().addInventoryQuantity(foundQuantity.id, foundQuantity.num);
         }
-        winItems.Add(foundQuantity);
+        // Owned gear that is not a ticket gave money only, so it adds no entry of its own.
+        if (foundQuantity.id != 0)
+        {
+            winItems.Add(foundQuantity);
+        }
     }
     public void addWinItem(int id,int num = 1)
     {

@@ -591,6 +591,7 @@ public class Piece : MonoBehaviour
         UIManager.instance.enemyhpbar.max = maxHp;
         UIManager.instance.enemyhpbar.TweenValue(hp, 0.3f);
         yield return new WaitForSeconds(2);
+        UIManager.instance.enemyhpbar.visible = false;
     }
 
     public void ApplyDamage(int damage, GameObject target = null, Piece p = null)
