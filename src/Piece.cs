@@ -280,9 +280,9 @@ public class Piece : MonoBehaviour
         hp = hp > maxHp ? maxHp : hp;
         maxExp = DataManager.GetInstance().calculateMaxExp(info.level);
         isNew = false;
-        // This adds to the current moveRange, so each call applies it again. With dex 7, ceil(1.4)
-        // - 1 adds 1. With dex 0 it subtracts 1. With dex 5 there is no change.
-        moveRange += (int) Mathf.Ceil(dex * 0.2f) - 1;
+        // This sets moveRange from the base of 3, so a second call gives the same. With dex 7,
+        // ceil(1.4) - 1 adds 1. With dex 0 it subtracts 1. With dex 5 there is no change.
+        moveRange = 3 + (int) Mathf.Ceil(dex * 0.2f) - 1;
         updateUI();
     }
 
@@ -347,6 +347,9 @@ public class Piece : MonoBehaviour
                     return;
                 }
 
+                // AP is taken at the click, so a second click before the blow lands is checked
+                // against what is left.
+                attacker.apPoint -= attacker.weapon.apCost;
                 var attackerTransform = GameManager.selected.transform;
                 attackerTransform
                     .DOPunchPosition(GameManager.beingAttacked.transform.position -
@@ -377,9 +380,6 @@ public class Piece : MonoBehaviour
                         var uiLocalPos = new Vector2(viewPortPos.x, Screen.height - viewPortPos.y);
                         UIManager.instance.damageText.SetXY(uiLocalPos.x + Xoffset, uiLocalPos.y - Yoffset);
                         UIManager.instance.blinkDamage(damageText);
-                        // AP is taken only in the tween callback, about 0.5 s after the click. The
-                        // check above runs earlier.
-                        attacker.apPoint -= attacker.weapon.apCost;
                         if (attacker.pushDistance > 0)
                         {
                             // The target is moved by the full attacker-to-target offset, one tile
@@ -591,6 +591,7 @@ public class Piece : MonoBehaviour
         UIManager.instance.enemyhpbar.max = maxHp;
         UIManager.instance.enemyhpbar.TweenValue(hp, 0.3f);
         yield return new WaitForSeconds(2);
+        UIManager.instance.enemyhpbar.visible = false;
     }
 
     public void ApplyDamage(int damage, GameObject target = null, Piece p = null)
@@ -710,8 +711,8 @@ public class Piece : MonoBehaviour
 
     public void SetStandCell(bool stand)
     {
-        // Only a true argument does anything. Each call appends a new entry, and false leaves
-        // containPlayerPos unchanged.
+        // The piece's old entry is removed first, and a true argument records its current cell.
+        SingletonMono<GameManager>.GetInstance().containPlayerPos.RemoveAll(x => x.piece == gameObject);
         if (stand)
         {
             Pos pos = new Pos();

@@ -66,6 +66,7 @@ public class BattleTests
         Assert.Equal(At(13, 6), Hero.transform.position);
         g.Run("tap 13 10");
         Assert.Equal(At(13, 10), Hero.transform.position);
+        Assert.Equal(new[] { (13, 10) }, Gm.containPlayerPos.Where(p => p.piece == Hero.gameObject).Select(p => (p.x, p.y)));
         Assert.Equal("3", Text("battlePanel/apText"));
         Assert.Equal('x', Cell(g, 13, 8));   // the attack range follows a move
         Assert.Equal("攻击", Text("battlePanel/moveStateText"));
@@ -147,6 +148,9 @@ public class BattleTests
         g.Run("tap 13 7");
         Assert.Equal(100 - Hero.atk, e.hp);
         Assert.Equal(5, Hero.apPoint);
+        for (int i = 0; i < 3; i++) Engine.Tap(At(13, 7));   // three clicks within a blow's half second
+        g.Run("wait 1");
+        Assert.Equal((100 - 3 * Hero.atk, 1, "ap不足"), (e.hp, Hero.apPoint, Text("battlePanel/tipText")));
     }
 
     [Fact]
@@ -417,6 +421,17 @@ public class BattleTests
         Hero.initPlayer();
         Hero.setWeapon(4);
         Assert.Equal(20, Hero.beatBackRate);
+    }
+
+    [Fact]
+    public void StatsAppliedAgainDoNotStack()
+    {
+        var g = Battle();
+        var info = g.data.playerInfos[0];
+        info.dex = 7;   // adds 1 to the base move range of 3
+        Hero.applyStat(false, info);
+        Hero.applyStat(false, info);
+        Assert.Equal(4, Hero.moveRange);
     }
 
     [Fact]
