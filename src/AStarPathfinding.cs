@@ -83,7 +83,7 @@ public class AStarPathfinding : SingletonMono<AStarPathfinding>
     }
 
     /// <summary>The world position of a node's cell.</summary>
-    public Vector3 WorldPointFromNode1(Node node)
+    public Vector3 WorldPointFromNode(Node node)
     {
         return new Vector3(node.posX, node.posY, 0);
     }

@@ -18,9 +18,9 @@ public class Bullet : MonoBehaviour
         Vector3 aim = target.position;
         aim.x = aim.x - gameObject.transform.position.x;
         aim.y = aim.y - gameObject.transform.position.y;
-        float angle2 = 0;
+        float angleOffset = 0;
         float rotateZ = Mathf.Atan2(aim.y, aim.x) * Mathf.Rad2Deg;
-        gameObject.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, rotateZ + angle2));
+        gameObject.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, rotateZ + angleOffset));
     }
     private void OnTriggerEnter2D(Collider2D col)
     {
@@ -63,7 +63,7 @@ public class Bullet : MonoBehaviour
         
             var oldPos = col.transform.position;
             // Pieces with more than 2000 hp, or no positive pushDistance, stay in place.
-            var newPos = pushDistance > 0 && (int)col.GetComponent<Piece>().hp <= 2000 ? col.transform.position + vec : (Vector3)col.transform.position;
+            var newPos = pushDistance > 0 && col.GetComponent<Piece>().hp <= 2000 ? col.transform.position + vec : col.transform.position;
 
             col.transform.DOMove(newPos, 0.2f).OnComplete(() => {
                 

@@ -42,12 +42,12 @@ public class EnemyBullet : MonoBehaviour
     }
     public void lookAt(Transform target)
     {
-        Vector3 vector3 = target.position;
-        vector3.x -= transform.position.x;
-        vector3.y -= transform.position.y;
+        Vector3 aim = target.position;
+        aim.x -= transform.position.x;
+        aim.y -= transform.position.y;
 
         float angleOffset = 0;
-        float num = Mathf.Atan2(vector3.y, vector3.x) * Mathf.Rad2Deg;      // 转换为角度
-        transform.rotation = Quaternion.Euler(new Vector3(0, 0, num + angleOffset));
+        float rotateZ = Mathf.Atan2(aim.y, aim.x) * Mathf.Rad2Deg;      // 转换为角度
+        transform.rotation = Quaternion.Euler(new Vector3(0, 0, rotateZ + angleOffset));
     }
 }

@@ -221,7 +221,7 @@ public class GameManager : SingletonMono<GameManager>
             if (colliderTilemap.GetTile(new Vector3Int(i, j, 0)) != null){
                     GameObject collide = Instantiate(
                         collideCell,
-                        new Vector3((float)i, (float)j, 0),
+                        new Vector3(i, j, 0),
                         Quaternion.identity);
                     collide.transform.SetParent(this.colliderObjs);
                     obstacleList.Add(collide);
@@ -264,8 +264,7 @@ public class GameManager : SingletonMono<GameManager>
         }
         // The A* grid is built after genEnvirontment so that it sees the freshly placed obstacles.
         genEnvirontment();
-        Tilemap colldiderMapObj = tileMapClick.environtmentTileMap;
-        SingletonMono<AStarGrid>.GetInstance().collidableMap = colldiderMapObj;
+        SingletonMono<AStarGrid>.GetInstance().collidableMap = tileMapClick.environtmentTileMap;
         SingletonMono<AStarGrid>.GetInstance().BuildGrid();
         if(levelId == -10){
             maxLevelStage = 90;
@@ -501,7 +500,7 @@ public class GameManager : SingletonMono<GameManager>
             // Only the last spawned enemy can become the boss. This happens only on the final
             // stage of a normal level, or on tower stages that are multiples of 10.
             if ((i == (enemyCount - 1) && isBossFloor)){
-                if ((levelId != -10 && levelStage == maxLevelStage) || (levelId == -10 && levelStage % 10 == 0 && levelStage != 0))
+                if ((levelId != -10 && levelStage == maxLevelStage) || (levelId == -10 && levelStage % bossPerFloor == 0 && levelStage != 0))
                 {                
                 enemyPiece.id = bossId;
                 enemyPiece.defeatExp *= 4;
@@ -779,11 +778,11 @@ public class GameManager : SingletonMono<GameManager>
                     // (7,7) at 2.83 and (8,5) at 3 pass, but (7,8) at 3.61 does not.
                     if (Vector2.Distance(new Vector2(x, y), new Vector2(centerPos.x, centerPos.y)) <= apPoint)
                     {
-                        if (enemyPieces.Find(pos => pos.transform.position.x == x && pos.transform.position.y == y) != null)
+                        if (enemyPieces.Find(p => p.transform.position.x == x && p.transform.position.y == y) != null)
                         {
                             continue;
                         }
-                        if (playerPiecs.Find(pos => pos.transform.position.x == x && pos.transform.position.y == y) != null)
+                        if (playerPiecs.Find(p => p.transform.position.x == x && p.transform.position.y == y) != null)
                         {
                             continue;
                         }
@@ -941,19 +940,19 @@ public class GameManager : SingletonMono<GameManager>
         // Walks the list backwards because PieceDestroy removes dead enemies from enemyPieces
         // inside this loop. A forward loop would skip the piece that follows each removal.
         for (int i = enemyPieces.Count-1; i >= 0; i--){
-            Piece pie = enemyPieces[i];
-            if(pie == null){
+            Piece enemy = enemyPieces[i];
+            if(enemy == null){
                 continue;
             }
-            pie.apPoint = pie.maxApPoint;
-            GameObject piece = pie.gameObject;
-            if(pie.playerType == PlayerType.Enemy){                
-                if(pie.hp <= 0){
+            enemy.apPoint = enemy.maxApPoint;
+            GameObject piece = enemy.gameObject;
+            if(enemy.playerType == PlayerType.Enemy){                
+                if(enemy.hp <= 0){
                     PieceDestroy(piece);
                     continue;
                 }else{
                     yield return new WaitForSeconds(0.3f);
-                    pie.updateUI();
+                    enemy.updateUI();
                 }
                 chooseAttackTarget(piece);
                 //指定敌方的移动目标
@@ -961,7 +960,7 @@ public class GameManager : SingletonMono<GameManager>
                     chooseMoveTarget(piece);
                 }
                 if (attackTarget == null){
-                    if (pie.moveTarget != null){
+                    if (enemy.moveTarget != null){
                         // selected is switched to the enemy, and ShowMoveRange rebuilds moveList
                         // from its apPoint. getMoveTargetPos picks only from moveList, so this
                         // must run before it.
@@ -970,35 +969,35 @@ public class GameManager : SingletonMono<GameManager>
                         yield return new WaitForSeconds(1);
                         Vector2 currentPos = piece.transform.position;
                         Vector2 targetPos = getMoveTargetPos(piece);
-                        List<Node> paths = SingletonMono<AStarPathfinding>.GetInstance().FindPath(pie.transform.position, targetPos);
+                        List<Node> paths = SingletonMono<AStarPathfinding>.GetInstance().FindPath(enemy.transform.position, targetPos);
                         if (SingletonMono<DataManager>.GetInstance().save.enableSound == 1)
                         {
                             SingletonMono<SoundManager>.GetInstance().walkSound.Play();
                         }
-                        pie.Move(paths);
+                        enemy.Move(paths);
                         // AP is charged by straight-line distance truncated to int, not by path
                         // length. A move of (3,4) costs 5 and a move of (1,1) costs 1.
-                        int addpoint = (int)Vector2.Distance(targetPos, currentPos);
-                        pie.apPoint -= addpoint;
-                        pie.updateUI();
+                        int apCost = (int)Vector2.Distance(targetPos, currentPos);
+                        enemy.apPoint -= apCost;
+                        enemy.updateUI();
                         yield return new WaitForSeconds(0.3f);
                         CloseAllRanges();
                         // Occupancy is released before the snap and claimed again after it, so the
                         // stand cell follows the piece to targetPos.
-                        pie.SetStandCell(false);
+                        enemy.SetStandCell(false);
                         piece.transform.position = targetPos;
                         chooseAttackTarget(piece);
-                        pie.SetStandCell(true);
+                        enemy.SetStandCell(true);
                     }
 
                 }
                 if (attackTarget != null){                    
-                    pie.lockTarget = true;
+                    enemy.lockTarget = true;
                     // Attacking needs more than 3 AP left after moving. doAttack is started, not
                     // awaited, so the wait below is the only gap before the next enemy acts.
-                    if (pie.apPoint > 3)
+                    if (enemy.apPoint > 3)
                     {
-                        StartCoroutine(pie.doAttack(1,piece));
+                        StartCoroutine(enemy.doAttack(1,piece));
                     }
                 }else{
                     Debug.Log("无目标");
@@ -1040,13 +1039,13 @@ public class GameManager : SingletonMono<GameManager>
         }
         if (!foundpos)
         {            
-            float maxPd = 1000;
+            float minTargetDistance = 1000;
             foreach (Vector2 cell in moveList)
             {
                 float pd = Vector2.Distance(cell, choosedTarget.transform.position);
-                if (!checkPosContainsObj(cell) && pd < maxPd)
+                if (!checkPosContainsObj(cell) && pd < minTargetDistance)
                 {
-                    maxPd = pd;
+                    minTargetDistance = pd;
                     pos = new Vector2(cell.x, cell.y);
                     foundpos = true;
                 }
@@ -1222,7 +1221,7 @@ public class GameManager : SingletonMono<GameManager>
     {
         // The exp needed for a level is 40 + 40·1.2^(level−1), truncated. Level 1 needs 80 and
         // level 3 needs 97.
-        int maxExp = 40 + (int)(40 * Mathf.Pow(1.2f, (float)(origiLevel - 1)));
+        int maxExp = 40 + (int)(40 * Mathf.Pow(1.2f, origiLevel - 1));
         expbar.max = maxExp;
 
                         // Animates up to three level-ups. Each tween fills the bar, and its
@@ -1236,7 +1235,7 @@ public class GameManager : SingletonMono<GameManager>
                                         OnComplete(() =>
                                     {
                                         targetExp -= maxExp;
-                                        maxExp = 40 + (int)(40 * Mathf.Pow(1.2f, (float)(++origiLevel - 1)));
+                                        maxExp = 40 + (int)(40 * Mathf.Pow(1.2f, ++origiLevel - 1));
                                         
                                         expbar.value = 0;
                                         expbar.max = maxExp;
@@ -1351,7 +1350,7 @@ public class GameManager : SingletonMono<GameManager>
         form.AddField("score",totalScore.ToString());
         form.AddField("name",userName);
         string weaponId = SingletonMono<DataManager>.GetInstance().playerInfos[0].weaponType.ToString();
-        form.AddField("weapon_id",weaponId.ToString());
+        form.AddField("weapon_id",weaponId);
         form.AddField("level",SingletonMono<DataManager>.GetInstance().playerInfos[0].level.ToString());
         // The signed string is each field name followed by its value, in the order the fields are
         // added above, then a fixed suffix. It therefore covers exactly the values sent in the

@@ -670,7 +670,7 @@ public class Piece : MonoBehaviour
         if (nodes.Count > 0)
         {
             var lastPath = SingletonMono<AStarPathfinding>.GetInstance()
-                .WorldPointFromNode1(nodes[nodes.Count - 1]);
+                .WorldPointFromNode(nodes[nodes.Count - 1]);
             // The AP cost is the straight-line distance from the start to the last node,
             // truncated, not the number of steps. Moving from (0,0) to (3,4) costs 5 AP even if
             // the path is 7 tiles long.
@@ -684,7 +684,7 @@ public class Piece : MonoBehaviour
             }
             foreach (var item in nodes)
             {
-                var path = SingletonMono<AStarPathfinding>.GetInstance().WorldPointFromNode1(item);
+                var path = SingletonMono<AStarPathfinding>.GetInstance().WorldPointFromNode(item);
                 // Positions are truncated to whole tile coordinates while walking, one node every
                 // 0.2 s.
                 transform.position = new Vector2((int) path.x, (int) path.y);

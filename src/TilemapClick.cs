@@ -137,9 +137,8 @@ public class TilemapClick : SingletonMono<TilemapClick>
             
         }
         
-        Vector3 pos1 = ray.GetPoint(-ray.origin.z / ray.direction.z);
-        Vector3Int grid1 = GameManager.instance.tilemap.WorldToCell(pos1);
-        var tile = GameManager.instance.tilemap.GetTile(grid1);
+        Vector3Int groundCell = GameManager.instance.tilemap.WorldToCell(mouseWorldPos);
+        var tile = GameManager.instance.tilemap.GetTile(groundCell);
         if (tile)
         {
        

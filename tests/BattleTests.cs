@@ -357,11 +357,11 @@ public class BattleTests
         var astar = SingletonMono<AStarPathfinding>.GetInstance();
         var path = astar.FindPath(At(0, 0), At(3, 4));
         Assert.Equal(7, path.Count);
-        Assert.Equal(At(3, 4), astar.WorldPointFromNode1(path.Last()));
+        Assert.Equal(At(3, 4), astar.WorldPointFromNode(path.Last()));
         var prev = At(0, 0);
         foreach (var n in path)
         {
-            var p = astar.WorldPointFromNode1(n);
+            var p = astar.WorldPointFromNode(n);
             Assert.Equal(1, System.Math.Abs(p.x - prev.x) + System.Math.Abs(p.y - prev.y));
             prev = p;
         }
