@@ -55,8 +55,7 @@ public class DataManager : SingletonMono<DataManager>
         }
         // Only the slot at save.currentIndex is used; the lists below share references with it, so
         // later edits reach the save without copying.
-        GameData gameData = save.datas[save.currentIndex];
-        this.gameData = gameData;
+        gameData = save.datas[save.currentIndex];
         playerInfos = gameData.persons;
         Debug.Log("11");
         Debug.Log(playerInfos[0].ToJson());
@@ -293,10 +292,10 @@ public class DataManager : SingletonMono<DataManager>
         var gq = giftQuantities.Find(x => x.id == id);
         if (gq == null)
         {
-            GiftQuantity iq = new GiftQuantity();
-            iq.id = id;
-            iq.num = num;
-            giftQuantities.Add(iq);
+            GiftQuantity newQuantity = new GiftQuantity();
+            newQuantity.id = id;
+            newQuantity.num = num;
+            giftQuantities.Add(newQuantity);
         }
         else
         {
@@ -313,10 +312,10 @@ public class DataManager : SingletonMono<DataManager>
         var iq = inventoryQuantities.Find(x => x.id == id);
         if (iq == null)
         {
-            InventoryQuantity iq2 = new InventoryQuantity();
-            iq2.id = id;
-            iq2.num = num;
-            inventoryQuantities.Add(iq2);
+            InventoryQuantity newQuantity = new InventoryQuantity();
+            newQuantity.id = id;
+            newQuantity.num = num;
+            inventoryQuantities.Add(newQuantity);
         }
         else
         {
@@ -387,22 +386,21 @@ public class DataManager : SingletonMono<DataManager>
     /// </summary>
     public void saveGame()
     {
-        GameData saveData = gameData;
-        saveData.giftQuantities = giftQuantities;
-        saveData.unlockLevel = unlockLevel;
-        saveData.inventoryQuantities = inventoryQuantities;
-        saveData.money = money;
-        saveData.persons = playerInfos;
-        saveData.weaponBulletCount = new List<WeaponBulletCount>();
-        saveData.extraExpTurn = extraExpTurn;
+        gameData.giftQuantities = giftQuantities;
+        gameData.unlockLevel = unlockLevel;
+        gameData.inventoryQuantities = inventoryQuantities;
+        gameData.money = money;
+        gameData.persons = playerInfos;
+        gameData.weaponBulletCount = new List<WeaponBulletCount>();
+        gameData.extraExpTurn = extraExpTurn;
         foreach (var wb in weaponBulletCount.Keys)
         {
             var w = new WeaponBulletCount();
             w.id = wb;
             w.num = weaponBulletCount[wb];
-            saveData.weaponBulletCount.Add(w);
+            gameData.weaponBulletCount.Add(w);
         }
-        save.datas[save.currentIndex] = saveData;
+        save.datas[save.currentIndex] = gameData;
         save.saveToLocal();
     }
 
@@ -656,10 +654,10 @@ public class DataManager : SingletonMono<DataManager>
         }
         else if (statName == "vit")
         {
-            int gift = caculateGiftValue("vitIncreseExtra");
+            int vitExtra = caculateGiftValue("vitIncreseExtra");
             // Each vit point gives 3 hp plus the vitIncreseExtra gift value, so vit 8 with no gift
             // gives 24.
-            return info.vit * (3 + gift);
+            return info.vit * (3 + vitExtra);
         }
         else if (statName == "dex")
         {
@@ -668,8 +666,8 @@ public class DataManager : SingletonMono<DataManager>
         }
         else if (statName == "luk")
         {
-            int luck = caculateGiftValue("lukIncreseRate");
-            return info.luk * (1+luck);
+            int lukRate = caculateGiftValue("lukIncreseRate");
+            return info.luk * (1+lukRate);
 
         }
         return 0;

@@ -134,7 +134,6 @@ public class Piece : MonoBehaviour
         hp = maxHp;
         hpBar.maxValue = maxHp;
         shieldHpbar.maxValue = maxShieldHp;
-        var gifts = DataManager.GetInstance().gifts.FindAll(x => x.gunType == weaponId);
         beatBackRate = DataManager.GetInstance().caculateGiftValue("beatBackRate");
         maxExp = DataManager.GetInstance().calculateMaxExp(level);
         oriPos = transform.position;
@@ -303,7 +302,6 @@ public class Piece : MonoBehaviour
         else
         {
             global::GameManager.instance.selected = gameObject;
-            var currentEntity = GameManager.mainPlayer;
         }
 
         if (playerNumber == GameManager.mainPlayer)
@@ -364,20 +362,20 @@ public class Piece : MonoBehaviour
                         // The roll is 1..100 inclusive, so criticalRate reads as a percentage.
                         if (Random.Range(1, 101) <= attacker.criticalRate)
                         {
-                            // The integer division happens before the conversion. With atk 7, rate
+                            // The division is on ints and truncates. With atk 7, rate
                             // 150 gives 1050 / 100 = 10. At the default 200 the damage doubles.
-                            atk = Convert.ToInt32(atk * attacker.criticalDamageRate / 100);
+                            atk = atk * attacker.criticalDamageRate / 100;
                             damageText = "暴击！！" + atk;
                         }
 
                         GameManager.beingAttacked.GetComponent<Piece>().changeHp(-atk);
-                        var viewPortPos =
+                        var screenPos =
                             Camera.main.WorldToScreenPoint(GameManager.beingAttacked.transform.position);
                         var Xoffset = 0;
                         var Yoffset = 60;
                         // Screen y grows upward while the UI y is measured from the top, hence
                         // Screen.height - y. The damage text sits 60 px above the target.
-                        var uiLocalPos = new Vector2(viewPortPos.x, Screen.height - viewPortPos.y);
+                        var uiLocalPos = new Vector2(screenPos.x, Screen.height - screenPos.y);
                         UIManager.instance.damageText.SetXY(uiLocalPos.x + Xoffset, uiLocalPos.y - Yoffset);
                         UIManager.instance.blinkDamage(damageText);
                         if (attacker.pushDistance > 0)
@@ -385,9 +383,9 @@ public class Piece : MonoBehaviour
                             // The target is moved by the full attacker-to-target offset, one tile
                             // when they are adjacent. Leaving the 0..maxX / 0..maxY board kills it
                             // through a 10000 hit.
-                            var normalDir = (Vector2) (GameManager.beingAttacked.transform.position -
+                            var pushOffset = (Vector2) (GameManager.beingAttacked.transform.position -
                                                        attackerTransform.position);
-                            GameManager.beingAttacked.transform.DOBlendableLocalMoveBy(normalDir, 0.3f).OnComplete(
+                            GameManager.beingAttacked.transform.DOBlendableLocalMoveBy(pushOffset, 0.3f).OnComplete(
                                 () =>
                                 {
                                     var pos = (Vector2) GameManager.beingAttacked.transform.position;
@@ -414,17 +412,17 @@ public class Piece : MonoBehaviour
 
     private void setInteracterPos()
     {
-        var viewPortPos = Camera.main.WorldToScreenPoint(transform.position);
+        var screenPos = Camera.main.WorldToScreenPoint(transform.position);
         Vector2 uiLocalPos;
         // Within 100 px of the top edge the panel is shifted up by only 110 instead of 220, which
         // keeps more of it on screen.
-        if (viewPortPos.y + 100 > Screen.height)
+        if (screenPos.y + 100 > Screen.height)
         {
-            uiLocalPos = new Vector2(viewPortPos.x + 60, Screen.height - viewPortPos.y - 110);
+            uiLocalPos = new Vector2(screenPos.x + 60, Screen.height - screenPos.y - 110);
         }
         else
         {
-            uiLocalPos = new Vector2(viewPortPos.x + 60, Screen.height - viewPortPos.y - 220);
+            uiLocalPos = new Vector2(screenPos.x + 60, Screen.height - screenPos.y - 220);
         }
 
         UIManager.instance.interactPanel.SetXY(uiLocalPos.x, uiLocalPos.y);
@@ -494,12 +492,12 @@ public class Piece : MonoBehaviour
 
         SingletonMono<SoundManager>.GetInstance().playSound("shoot");
         var bulletWeaponId = attackObj.weapon.id;
-        var targetObj =
+        var bulletObj =
             Instantiate(fireBall, attacker.transform.position + new Vector3(0, 0.3f, 0), Quaternion.identity);
         var direction = (Vector2) beingAttacked.transform.position - (Vector2) attackObj.transform.position;
         // The impulse scales with the offset, so far shots fly faster and all shots take about the
         // same time to arrive.
-        targetObj.GetComponent<Rigidbody2D>().AddForce(direction * 3, ForceMode2D.Impulse);
+        bulletObj.GetComponent<Rigidbody2D>().AddForce(direction * 3, ForceMode2D.Impulse);
         var atk = attacker.GetComponent<Piece>().atk;
         // The int Random.Range excludes its upper bound. With atk 5 and atkFloat 5 this gives
         // 0..9, so a roll can deal no damage.
@@ -524,7 +522,7 @@ public class Piece : MonoBehaviour
             atkText = "暴击！！" + atk;
         }
 
-        var bullet = targetObj.GetComponent<Bullet>();
+        var bullet = bulletObj.GetComponent<Bullet>();
         bullet.pushDistance = attackObj.pushDistance;
         bullet.damageText = atkText;
         bullet.lookAt(beingAttacked.transform);
@@ -725,7 +723,7 @@ public class Piece : MonoBehaviour
 
     public string getGroundTypeText()
     {
-        if (groundType == "moutain")
+        if (groundType == GroundType.MOUNTAIN)
         {
             return "地形：山";
         }
@@ -844,9 +842,9 @@ public class Piece : MonoBehaviour
 
     public void PieceDestroy()
     {
-        var layer = gameObject.GetComponent<Piece>().playerNumber;
+        var owner = gameObject.GetComponent<Piece>().playerNumber;
         gameObject.GetComponent<Piece>().SetStandCell(false);
-        global::GameManager.instance.pieceCount[layer]--;
+        global::GameManager.instance.pieceCount[owner]--;
         // 敌人死亡
         if (playerType == PlayerType.Enemy)
         {
@@ -1060,8 +1058,8 @@ public class Piece : MonoBehaviour
 
     public void reloadBullet()
     {
-        var gift = DataManager.GetInstance().inventoryInfos.Find(x => x.gunTypeId == weapon.typeId);
-        if (gift != null)
+        var ammoItem = DataManager.GetInstance().inventoryInfos.Find(x => x.gunTypeId == weapon.typeId);
+        if (ammoItem != null)
         {
             // Melee types never reload. Reloading also requires an inventory item with a matching
             // gunTypeId.
@@ -1095,19 +1093,17 @@ public class Piece : MonoBehaviour
                 break;
             }
 
-            var pos = piece.transform.position;
             if (global::GameManager.instance.attackTarget != null)
             {
                 if (pieceInstance.attackRange > 1)
                 {
-                    var fireBall = Instantiate(pieceInstance.enemyFireBall, piece.transform.position,
+                    var bulletObj = Instantiate(pieceInstance.enemyFireBall, piece.transform.position,
                         Quaternion.identity);
                     var direction = (Vector2) global::GameManager.instance.attackTarget.transform.position -
                                     (Vector2) pieceInstance.transform.position;
-                    fireBall.GetComponent<Rigidbody2D>().AddForce(direction * 3, ForceMode2D.Impulse);
+                    bulletObj.GetComponent<Rigidbody2D>().AddForce(direction * 3, ForceMode2D.Impulse);
                     var atk = pieceInstance.atk;
-                    var atkText = atk.ToString();
-                    var bullet = fireBall.GetComponent<EnemyBullet>();
+                    var bullet = bulletObj.GetComponent<EnemyBullet>();
                     bullet.lookAt(global::GameManager.instance.playerPiecs[0].transform);
                     bullet.damage = atk;
                     SingletonMono<SoundManager>.GetInstance().playSound("shoot");
