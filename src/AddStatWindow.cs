@@ -53,15 +53,15 @@ public class AddStatWindow : Window
         // Holding a button for 1 second starts repeating its add action every 0.15 seconds, so
         // points can be spent quickly; the statPoint check in each add method ends the repeat
         // effect at zero.
-        LongPressGesture vitGest = new LongPressGesture(addStrBtn);
+        LongPressGesture strGest = new LongPressGesture(addStrBtn);
+        strGest.trigger = 1f;
+        strGest.interval = 0.15f;
+        strGest.onAction.Add(addStr);
+
+        LongPressGesture vitGest = new LongPressGesture(addVitBtn);
         vitGest.trigger = 1f;
         vitGest.interval = 0.15f;
-        vitGest.onAction.Add(addStr);
-
-        LongPressGesture vitGest1 = new LongPressGesture(addVitBtn);
-        vitGest1.trigger = 1f;
-        vitGest1.interval = 0.15f;
-        vitGest1.onAction.Add(addVit);
+        vitGest.onAction.Add(addVit);
 
         LongPressGesture dexGest = new LongPressGesture(addDexBtn);
         dexGest.trigger = 1f;

@@ -62,7 +62,7 @@ public class BattleInvenWindow : Window
             InventoryItem item = SingletonMono<DataManager>.GetInstance().inventoryInfos.Find(x => x.id == selectItemId);
             // Items sell for 60% of price times count, rounded up: 3 items at price 10 give
             // ceil(18) = 18.
-            sellMoney = (int)Mathf.CeilToInt(qt.num * item.price * 0.6f);
+            sellMoney = Mathf.CeilToInt(qt.num * item.price * 0.6f);
             SingletonMono<DataManager>.GetInstance().addInventoryQuantity(qt.id, -qt.num);
             SingletonMono<DataManager>.GetInstance().money += sellMoney;
             SingletonMono<DataManager>.GetInstance().saveGame();
@@ -79,8 +79,8 @@ public class BattleInvenWindow : Window
         itemObject.title = index.ToString();
         // Data 0 marks an empty slot; selectItem ignores ids of zero or below.
         itemObject.data = 0;
-        (itemObject.GetChild("numText") as GTextField).text = "";
-        (itemObject.GetChild("nameText") as GTextField).text = "";
+        itemObject.GetChild("numText").text = "";
+        itemObject.GetChild("nameText").text = "";
         if (index < qts.Count)
         {
             InventoryQuantity qt = qts[index];
@@ -94,8 +94,8 @@ public class BattleInvenWindow : Window
                 itemObject.GetChild("border").asLoader.url = "ui://Package1/border_" + realLevel.ToString();
                 itemObject.GetChild("icon").asLoader.url = "ui://Package1/item_" + info.IconId.ToString();
                 itemObject.data = info.id;
-                (itemObject.GetChild("nameText") as GTextField).text = info.name;
-                (itemObject.GetChild("numText") as GTextField).text = qt.num.ToString();
+                itemObject.GetChild("nameText").text = info.name;
+                itemObject.GetChild("numText").text = qt.num.ToString();
                 itemObject.onClick.Add(selectItem);
             }
         }

@@ -147,8 +147,8 @@ public class EnhanceWindow : Window
         itemObject.title = index.ToString();
         // Stone cells carry their index, not an item id, and have no click handler.
         itemObject.data = index;
-        (itemObject.GetChild("nameText") as GTextField).text = "";
-        (itemObject.GetChild("numText") as GTextField).text = "";
+        itemObject.GetChild("nameText").text = "";
+        itemObject.GetChild("numText").text = "";
         (itemObject.GetChild("icon") as GLoader).url = "";
         if (index < qts.Count)
         {
@@ -157,8 +157,8 @@ public class EnhanceWindow : Window
             if (info != null)
             {
                 (itemObject.GetChild("icon") as GLoader).url = "ui://Package1/item_" + info.id.ToString();
-                (itemObject.GetChild("nameText") as GTextField).text = info.name;
-                (itemObject.GetChild("numText") as GTextField).text = qt.num.ToString();
+                itemObject.GetChild("nameText").text = info.name;
+                itemObject.GetChild("numText").text = qt.num.ToString();
             }
         }
     }
@@ -187,7 +187,7 @@ public class EnhanceWindow : Window
         itemObject.title = index.ToString();
         itemObject.data = 0;
         int[] ids = typeMap.Keys.ToArray();
-        (itemObject.GetChild("nameText") as GTextField).text = typeMap[ids[index]];
+        itemObject.GetChild("nameText").text = typeMap[ids[index]];
         itemObject.onClick.Add(switchShowType);
     }
 
@@ -197,8 +197,8 @@ public class EnhanceWindow : Window
         itemObject.title = index.ToString();
         // Empty cells keep data 0, which doEnhance treats as no selection.
         itemObject.data = 0;
-        (itemObject.GetChild("nameText") as GTextField).text = "";
-        (itemObject.GetChild("numText") as GTextField).text = "";
+        itemObject.GetChild("nameText").text = "";
+        itemObject.GetChild("numText").text = "";
         (itemObject.GetChild("icon") as GLoader).url = "";
         itemObject.GetChild("border").asLoader.url = "ui://Package1/border_1";
 

@@ -52,7 +52,7 @@ public class GiftWindow : Window
 		this.breakDetailBtn = this.contentPane.GetChild("breakDetailBtn").asButton;
 		this.descDetailWindow = new DescDetailWindow();
 		this.breakDetailBtn.onTouchBegin.Add(new EventCallback0(this.showBreakDesc));
-		this.breakDetailBtn.onTouchEnd.Add(new EventCallback0(this.hideTowerDesc));
+		this.breakDetailBtn.onTouchEnd.Add(new EventCallback0(this.hideBreakDesc));
 	}
 
 	private void showBreakDesc()
@@ -61,7 +61,7 @@ public class GiftWindow : Window
 		this.descDetailWindow.setConent("消耗突破丸和5个天赋点来突破，突破之后天赋上限增加");
 	}
 
-	private void hideTowerDesc()
+	private void hideBreakDesc()
 	{
 		this.descDetailWindow.Hide();
 	}
@@ -78,13 +78,13 @@ public class GiftWindow : Window
 		}
 		else
 		{
-			int num = this.selectIndex.selectedIndex - 1;
+			int unlockIndex = this.selectIndex.selectedIndex - 1;
 			// A saved tab index past the unlock list is clamped to its last entry.
-			if (num > SingletonMono<DataManager>.GetInstance().save.unlockWeaponId.Count - 1)
+			if (unlockIndex > SingletonMono<DataManager>.GetInstance().save.unlockWeaponId.Count - 1)
 			{
-				num = SingletonMono<DataManager>.GetInstance().save.unlockWeaponId.Count - 1;
+				unlockIndex = SingletonMono<DataManager>.GetInstance().save.unlockWeaponId.Count - 1;
 			}
-			this.gunTypeId = SingletonMono<DataManager>.GetInstance().save.unlockWeaponId[num];
+			this.gunTypeId = SingletonMono<DataManager>.GetInstance().save.unlockWeaponId[unlockIndex];
 		}
 		// The chosen tab is persisted immediately, so reopening the window returns to it.
 		SingletonMono<DataManager>.GetInstance().gameData.selectGiftTabIndex = this.selectIndex.selectedIndex;
@@ -109,13 +109,13 @@ public class GiftWindow : Window
 	{
 		PlayerInfo playerInfo = SingletonMono<DataManager>.GetInstance().playerInfos[0];
 		// A weapon type counts as broken through once any of its gifts is in breakThrounghGiftIds.
-		List<Gift> list = SingletonMono<DataManager>.GetInstance().gifts.FindAll((Gift x) => SingletonMono<DataManager>.GetInstance().gameData.breakThrounghGiftIds.Contains(x.id));
+		List<Gift> brokenGifts = SingletonMono<DataManager>.GetInstance().gifts.FindAll((Gift x) => SingletonMono<DataManager>.GetInstance().gameData.breakThrounghGiftIds.Contains(x.id));
 		this.giftBreakBtn.GetChild("n2").text = "突破";
 		this.giftBreakBtn.grayed = false;
 		// Handler is added on every refresh; Remove with a fresh delegate matches by target and
 		// method, so a broken-through type drops it.
 		this.giftBreakBtn.onClick.Add(new EventCallback0(this.doBreakThrough));
-		foreach (Gift gift in list)
+		foreach (Gift gift in brokenGifts)
 		{
 			if (gift.gunType == this.gunTypeId)
 			{
@@ -126,41 +126,40 @@ public class GiftWindow : Window
 		}
 		// Bar maxes at 10 because a breakthrough costs 10 stones.
 		this.stoneBar.max = 10.0;
-		this.stoneBar.value = (double)this.getStoneCount();
+		this.stoneBar.value = this.getStoneCount();
 		for (int i = 1; i <= 5; i++)
 		{
-			int num = i - 1;
-			this.giftbtns[num] = this.contentPane.GetChild("n" + i.ToString()).asButton;
+			int index = i - 1;
+			this.giftbtns[index] = this.contentPane.GetChild("n" + i.ToString()).asButton;
 			// Each weapon type is expected to have at least five gifts in this order; fewer throws
 			// here.
-			Gift selectGift = this.showList[num];
+			Gift selectGift = this.showList[index];
 			GiftQuantity giftQuantity = SingletonMono<DataManager>.GetInstance().giftQuantities.Find((GiftQuantity x) => x.id == selectGift.id);
-			int num2 = selectGift.id;
-			this.giftbtns[num].data = num2;
-			this.giftbtns[num].grayed = true;
+			this.giftbtns[index].data = selectGift.id;
+			this.giftbtns[index].grayed = true;
 			// A gift with no prerequisite is always learnable; otherwise its prerequisite must be
 			// at its maxLevel.
 			if (selectGift.preId == 0)
 			{
-				this.giftbtns[num].grayed = false;
+				this.giftbtns[index].grayed = false;
 			}
 			else
 			{
-				GiftQuantity giftQuantity2 = SingletonMono<DataManager>.GetInstance().giftQuantities.Find((GiftQuantity x) => x.id == selectGift.preId);
-				Gift gift2 = SingletonMono<DataManager>.GetInstance().gifts.Find((Gift x) => x.id == selectGift.preId);
-				if (giftQuantity2 != null && giftQuantity2.num >= gift2.maxLevel)
+				GiftQuantity preQuantity = SingletonMono<DataManager>.GetInstance().giftQuantities.Find((GiftQuantity x) => x.id == selectGift.preId);
+				Gift preGift = SingletonMono<DataManager>.GetInstance().gifts.Find((Gift x) => x.id == selectGift.preId);
+				if (preQuantity != null && preQuantity.num >= preGift.maxLevel)
 				{
-					this.giftbtns[num].grayed = false;
+					this.giftbtns[index].grayed = false;
 				}
 			}
 			if (selectGift != null)
 			{
-				this.giftbtns[num].GetChild("nameText").text = selectGift.name;
-				this.giftbtns[num].onClick.Add(new EventCallback1(this.showGiftDesc));
+				this.giftbtns[index].GetChild("nameText").text = selectGift.name;
+				this.giftbtns[index].onClick.Add(new EventCallback1(this.showGiftDesc));
 				Debug.Log(selectGift.id.ToString() + "-" + selectGift.MaxLevel.ToString());
 				// giftQuantity is read without a null check, so every shown gift needs a quantity
 				// record.
-				this.giftbtns[num].GetChild("pointText").text = giftQuantity.num.ToString() + "/" + selectGift.MaxLevel.ToString();
+				this.giftbtns[index].GetChild("pointText").text = giftQuantity.num.ToString() + "/" + selectGift.MaxLevel.ToString();
 			}
 		}
 		this.giftPointText.text = playerInfo.giftPoint.ToString();
@@ -200,39 +199,39 @@ public class GiftWindow : Window
 
 	private void RenderTypeBtn(int index, GObject obj)
 	{
-		GButton asButton = obj.asButton;
-		asButton.title = index.ToString();
-		asButton.GetChild("nameText").text = "";
-		int num;
+		GButton btn = obj.asButton;
+		btn.title = index.ToString();
+		btn.GetChild("nameText").text = "";
+		int gunType;
 		if (index == 0)
 		{
-			num = 0;
+			gunType = 0;
 		}
 		else
 		{
-			num = SingletonMono<DataManager>.GetInstance().save.unlockWeaponId[index - 1];
+			gunType = SingletonMono<DataManager>.GetInstance().save.unlockWeaponId[index - 1];
 		}
-		asButton.data = num;
-		asButton.onClick.Add(new EventCallback0(this.refreshTypeGift));
-		asButton.GetChild("nameText").text = this.typeMap[num];
+		btn.data = gunType;
+		btn.onClick.Add(new EventCallback0(this.refreshTypeGift));
+		btn.GetChild("nameText").text = this.typeMap[gunType];
 	}
 
 	private void showGiftDesc(EventContext context)
 	{
-		GObject gObject = context.sender as GObject;
+		GObject giftBtn = context.sender as GObject;
 		for (int i = 1; i <= 5; i++)
 		{
 			this.giftbtns[i - 1].GetChild("highlight").visible = false;
 		}
-		gObject.asButton.GetChild("highlight").visible = true;
-		int id = (int)gObject.data;
+		giftBtn.asButton.GetChild("highlight").visible = true;
+		int id = (int)giftBtn.data;
 		Gift gift = SingletonMono<DataManager>.GetInstance().gifts.Find((Gift x) => x.id == id);
 		this.selectGift = gift;
 		this.currentGiftId = id;
 		this.descText.text = gift.desc.Replace("{0}", gift.value.ToString());
 		this.upgradeCostText.text = gift.costPoint.ToString();
 		// Learn button hides for gifts whose prerequisite is not yet maxed.
-		this.giftLearnBtn.visible = !gObject.grayed;
+		this.giftLearnBtn.visible = !giftBtn.grayed;
 	}
 
 	private void addGift()

@@ -141,37 +141,37 @@ public class ItemShopWindow : Window
         {
             return;
         }
-        int num = numMap[numCtrl.selectedIndex];
-        if (SingletonMono<DataManager>.GetInstance().money < info.price * num)
+        int amount = numMap[numCtrl.selectedIndex];
+        if (SingletonMono<DataManager>.GetInstance().money < info.price * amount)
         {
             return;
         }
-        SingletonMono<DataManager>.GetInstance().money -= info.price * num;
+        SingletonMono<DataManager>.GetInstance().money -= info.price * amount;
         // Potions (type 7) take effect at once and are never stored in the inventory.
         if (info.typeId == 7)
         {
             if (info.statName == "defeatExp")
             {
-                SingletonMono<DataManager>.GetInstance().extraExpTurn += info.value * num;
-                SingletonMono<MainUI>.GetInstance().showTip(3 * num + "场战斗内经验+100%", 2);
+                SingletonMono<DataManager>.GetInstance().extraExpTurn += info.value * amount;
+                SingletonMono<MainUI>.GetInstance().showTip(3 * amount + "场战斗内经验+100%", 2);
             }
             else if (info.statName == "exp")
             {
-                SingletonMono<DataManager>.GetInstance().addExp(info.value * num, false);
-                SingletonMono<MainUI>.GetInstance().showTip("获得经验值:" + info.value * num, 2);
+                SingletonMono<DataManager>.GetInstance().addExp(info.value * amount, false);
+                SingletonMono<MainUI>.GetInstance().showTip("获得经验值:" + info.value * amount, 2);
             }
             else
             {
                 // At full health nothing is bought, so the money is given back.
                 if (SingletonMono<DataManager>.GetInstance().playerInfos[0].hp >= SingletonMono<DataManager>.GetInstance().playerInfos[0].maxHp)
                 {
-                    SingletonMono<DataManager>.GetInstance().money += info.price * num;
+                    SingletonMono<DataManager>.GetInstance().money += info.price * amount;
                     SingletonMono<MainUI>.GetInstance().showTip("血量已满", 2);
                     return;
                 }
-                SingletonMono<MainUI>.GetInstance().showTip("回复血量" + info.value * num, 2);
+                SingletonMono<MainUI>.GetInstance().showTip("回复血量" + info.value * amount, 2);
                 // HP is capped at maxHp after healing; e.g. 90/100 hp plus 50 gives 100.
-                SingletonMono<DataManager>.GetInstance().playerInfos[0].hp += info.value * num;
+                SingletonMono<DataManager>.GetInstance().playerInfos[0].hp += info.value * amount;
                 if (SingletonMono<DataManager>.GetInstance().playerInfos[0].hp > SingletonMono<DataManager>.GetInstance().playerInfos[0].maxHp)
                 {
                     SingletonMono<DataManager>.GetInstance().playerInfos[0].hp = SingletonMono<DataManager>.GetInstance().playerInfos[0].maxHp;
@@ -182,7 +182,7 @@ public class ItemShopWindow : Window
         {
             // Non-potions are stored as inventory stacks of the chosen size.
             moneyText.text = SingletonMono<DataManager>.GetInstance().money.ToString();
-            SingletonMono<DataManager>.GetInstance().addInventoryQuantity(selectItemId, num);
+            SingletonMono<DataManager>.GetInstance().addInventoryQuantity(selectItemId, amount);
         }
         moneyText.text = SingletonMono<DataManager>.GetInstance().money.ToString();
         SingletonMono<DataManager>.GetInstance().saveGame();
