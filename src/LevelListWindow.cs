@@ -14,7 +14,7 @@ public class LevelListWindow : Window
 {
     private GList itemList;
     private GList levelList;
-    private List<TotalLevelDetailItem> mapItems;
+    private List<TotalLevelDetailItem> levelItems;
     private GButton nextPageBtn;
     private GButton prevPageBtn;
     private GTextField pageText;
@@ -41,7 +41,7 @@ public class LevelListWindow : Window
         this.Center();
 
         this.page = 1;
-        this.mapItems = new List<TotalLevelDetailItem>();
+        this.levelItems = new List<TotalLevelDetailItem>();
         itemList = this.contentPane.GetChild("list").asList;
         itemList.itemRenderer = RenderLevelItem;
         nextPageBtn = this.contentPane.GetChild("nextPageBtn").asButton;
@@ -52,7 +52,7 @@ public class LevelListWindow : Window
         prevPageBtn.onClick.Add(this.showPrevPage);
         titleText = this.contentPane.GetChild("titleText").asTextField;
         enterBtn = this.contentPane.GetChild("enterBtn").asButton;
-        btnText = enterBtn.asButton.GetChild("title").asTextField;
+        btnText = enterBtn.GetChild("title").asTextField;
         detailBtn = this.contentPane.GetChild("detailBtn").asButton;
         enterBtn.onClick.Add(this.showMyLevel);
         contentPane.GetChild("closeBtn").onClick.Add(() =>
@@ -149,9 +149,9 @@ public class LevelListWindow : Window
         item.GetChild("finishIcon").visible = false;
         var viewBtn = item.GetChild("viewBtn").asButton;
         viewBtn.visible = true;
-        if (index < mapItems.Count)
+        if (index < levelItems.Count)
         {
-            var data = mapItems[index];
+            var data = levelItems[index];
             if (data != null)
             {
                 viewBtn.data = data;
@@ -172,7 +172,7 @@ public class LevelListWindow : Window
                 downBtn.visible = true;
                 downBtn.data = data;
                 // Records the row's position within the current page. downLevel uses it to find
-                // the entry in mapItems, so it is valid only while that page is loaded.
+                // the entry in levelItems, so it is valid only while that page is loaded.
                 data.index = index;
                 // The label is "下载" only in the shared list outside a game. The finished mark
                 // below is checked only for "挑战" rows.
@@ -219,8 +219,8 @@ public class LevelListWindow : Window
     /// </summary>
     void downLevel(EventContext context)
     {
-        GObject measender = context.sender as GObject;
-        var mapIds = ((TotalLevelDetailItem) measender.data).mapIds;
+        GObject sender = context.sender as GObject;
+        var mapIds = ((TotalLevelDetailItem) sender.data).mapIds;
         PlayerPrefs.SetInt("isInGame", 0);
 
         if (isMine || isInGame)
@@ -229,7 +229,7 @@ public class LevelListWindow : Window
             Hide();
             var str = ListUtility.ToStr(mapIds);
             PlayerPrefs.SetInt("level", -40);
-            int createLevelId = ((TotalLevelDetailItem) measender.data).id;
+            int createLevelId = ((TotalLevelDetailItem) sender.data).id;
             Debug.Log("载入关卡:" + createLevelId);
 
             PlayerPrefs.SetInt("createLevelId", createLevelId);
@@ -246,13 +246,13 @@ public class LevelListWindow : Window
         else
         {
             //设置为本地关卡
-            var data = (TotalLevelDetailItem) measender.data;
+            var data = (TotalLevelDetailItem) sender.data;
             int index = data.index;
-            // id 0 and a fresh localId make the copy a new local level. This changes the mapItems
+            // id 0 and a fresh localId make the copy a new local level. This changes the levelItems
             // entry in place.
-            mapItems[index].id = 0;
-            mapItems[index].localId = SingletonMono<CreateGameManager>.GetInstance().levelData.createLocalId();
-            SingletonMono<CreateGameManager>.GetInstance().levelData.addLevel(mapItems[index]);
+            levelItems[index].id = 0;
+            levelItems[index].localId = SingletonMono<CreateGameManager>.GetInstance().levelData.createLocalId();
+            SingletonMono<CreateGameManager>.GetInstance().levelData.addLevel(levelItems[index]);
         }
     }
 
@@ -262,18 +262,18 @@ public class LevelListWindow : Window
     /// </summary>
     void LoadMap(EventContext context)
     {
-        GObject measender = context.sender as GObject;
-        var mapIds = ((TotalLevelDetailItem) measender.data).mapIds;
+        GObject sender = context.sender as GObject;
+        var mapIds = ((TotalLevelDetailItem) sender.data).mapIds;
         var str = ListUtility.ToStr(mapIds);
         Hide();
         PlayerPrefs.SetString("mapIds", str);
         if (isMine)
         {
-            TotalLevelDetailItem data = (TotalLevelDetailItem) measender.data;
+            TotalLevelDetailItem data = (TotalLevelDetailItem) sender.data;
             Debug.Log(data.ToJson());
             PlayerPrefs.SetInt("createlevelId", data.id);
 
-            PlayerPrefs.SetInt("localLevelId", ((TotalLevelDetailItem) measender.data).localId);
+            PlayerPrefs.SetInt("localLevelId", data.localId);
 
             SingletonMono<CreateGameManager>.GetInstance().showList(ListUtility.ConvertStrToList(str, ','));
         }
@@ -291,38 +291,38 @@ public class LevelListWindow : Window
     {
         if (isMine)
         {
-            mapItems.Clear();
+            levelItems.Clear();
             foreach (var level in SingletonMono<CreateGameManager>.GetInstance().levelData.levels)
             {
-                mapItems.Add(level);
+                levelItems.Add(level);
             }
 
             // The page count comes from the full list before paging. For example, 12 levels with
             // PageSize 5 gives ceil(2.4) = 3, and no levels gives 0.
-            totalPage = Mathf.CeilToInt(mapItems.Count / (float) PageSize);
+            totalPage = Mathf.CeilToInt(levelItems.Count / (float) PageSize);
             // Newest first by localId, then only the current page is kept.
-            mapItems = mapItems.OrderByDescending(x => x.localId).Skip((page - 1) * PageSize)
+            levelItems = levelItems.OrderByDescending(x => x.localId).Skip((page - 1) * PageSize)
                 .Take(PageSize).ToList();
             pageText.text = page + "/" + totalPage;
-            itemList.numItems = mapItems.Count;
+            itemList.numItems = levelItems.Count;
         }
         else
         {
-            // The server pages this list and the reply sets totalPage. mapItems is replaced only
+            // The server pages this list and the reply sets totalPage. levelItems is replaced only
             // when the callback runs.
             SingletonMono<RequestUtility>.GetInstance().sendGetReqeust("levellist?page=" + page, (value) =>
             {
                 TotalLevelListResult result =
                     JsonUtility.FromJson<TotalLevelListResult>(value);
-                mapItems.Clear();
+                levelItems.Clear();
                 foreach (var res in result.data)
                 {
-                    mapItems.Add(res);
+                    levelItems.Add(res);
                 }
 
                 totalPage = result.total_page;
                 pageText.text = page + "/" + totalPage;
-                itemList.numItems = mapItems.Count;
+                itemList.numItems = levelItems.Count;
             });
         }
     }

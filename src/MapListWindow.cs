@@ -219,29 +219,29 @@ public class MapListWindow : Window
             LevelDetailItem itemShow = mapItems[index];
             // Looked up by localId, so the buttons carry the stored item. A row whose map is not
             // stored locally stays blank.
-            LevelDetailItem item1 = CreateGameManager.GetInstance().levelData.maps.Find(x => x.localId == itemShow.localId);
-            if (item1 != null)
+            LevelDetailItem storedMap = CreateGameManager.GetInstance().levelData.maps.Find(x => x.localId == itemShow.localId);
+            if (storedMap != null)
             {
                 GButton viewBtn = item.GetChild("viewBtn").asButton;
-                viewBtn.data = item1;
+                viewBtn.data = storedMap;
                 viewBtn.onClick.Add(LoadMap);
                 
-                item.data = item1;
-                item.GetChild("nameText").text = item1.name;
-                item.GetChild("authorText").text = item1.author;
+                item.data = storedMap;
+                item.GetChild("nameText").text = storedMap.name;
+                item.GetChild("authorText").text = storedMap.author;
 
                 GButton addBtn = item.GetChild("addBtn").asButton;
                 // This clears the listener from the row's previous item before the new one is
                 // added.
                 addBtn.RemoveEventListeners();
-                addBtn.data = item1;
+                addBtn.data = storedMap;
                 addBtn.onClick.Add(addMap);
 
                 if (isMine)
                 {
                     // A map with id 0 has no server id yet. addMap uploads it instead of adding it
                     // to the level.
-                    addBtn.GetChild("title").text = item1.id == 0 ? "上传" : "添加";
+                    addBtn.GetChild("title").text = storedMap.id == 0 ? "上传" : "添加";
                 }
                 else
                 {
@@ -293,18 +293,17 @@ public class MapListWindow : Window
         var map = (LevelDetailItem)(context.sender as GObject).data;
         if(isMine) {
             
-            int mapId = map.id;
             int localId = map.localId;
             PlayerPrefs.SetInt("localId", localId);
             
-            LevelDetailItem item1 = CreateGameManager.GetInstance().levelData.maps.Find(x => x.localId == localId);
+            LevelDetailItem storedMap = CreateGameManager.GetInstance().levelData.maps.Find(x => x.localId == localId);
             if(map.id == 0) {
-                CreateGameManager.GetInstance().setTileItems(item1.tile_items);
+                CreateGameManager.GetInstance().setTileItems(storedMap.tile_items);
                 CreateGameManager.GetInstance().submitMap();
             } else {
                 // Only maps with a server id join the level. The new list is stored first, so the
                 // re-render triggered by numItems reads it back.
-                mapIds.Add(mapId);
+                mapIds.Add(map.id);
                 PlayerPrefs.SetString("mapIds", ListUtility.ToStr(mapIds));
                 chooseMapList.numItems = mapIds.Count;
             }

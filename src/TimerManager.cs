@@ -54,7 +54,6 @@ public class TimerManager : MonoBehaviour
         if (timer < 0)
         {
             timer = maxTimer;
-            var mainUI = SingletonMono<MainUI>.GetInstance();
         }
         SingletonMono<MainUI>.GetInstance().timerText.text = TimeUtil.formatTime(timer);
     }
